@@ -355,7 +355,7 @@ namespace FruitGarden
                 win_star = 3;
             }
 
-            LevelCompleteData completedata = new LevelCompleteData(data.level, gameData.totalScore, win_star);
+            LevelCompleteData completedata = new LevelCompleteData(data.level, win_star, gameData.totalScore);
             InitScript.LevelComplete(completedata);
 
             if (!hasFirstLose) {

@@ -37,6 +37,16 @@ namespace FruitGarden
             }
         }
 
+        public override void Destroy()
+        {
+            if (this.destroying)
+            {
+                return;
+            }
+            this.destroying = true;
+            UnityEngine.Object.Destroy(base.gameObject);
+        }
+
         void Start()
         {
         }

@@ -255,7 +255,7 @@ namespace PribeZa.UI
 			{
 				InitScript.SetShowRate(level);
 
-				TTUIPage.ShowPage<RatePage>();
+				TTUIPage.ShowPage<GradePage>();
 			}
 		}
 

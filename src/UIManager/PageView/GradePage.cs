@@ -19,6 +19,9 @@ namespace PribeZa.UI
 		public override void Awake(GameObject go)
 		{
 			Controller.Instance.RegisterViewCommand(this,m_MessageList);
+
+			button_free = transform.Find("Frame/Button-Free").GetComponent<UnityEngine.UI.Button>();
+			button_free.onClick.AddListener(OnFreeClick);
 		}
 
 		public override void OnMessage(IMessage message)

@@ -68,6 +68,19 @@ namespace FruitGarden
 
         #region base mothed
 
+        protected override string typeName
+        {
+            get
+            {
+                return this._typeName;
+            }
+
+            set
+            {
+                this._typeName = value;
+            }
+        }
+
         protected virtual void Awake()
         {
             soundMgr = AppFacade.Instance.GetManager<SoundManager>("SoundManager");

@@ -1,3 +1,6 @@
+using DG.Tweening;
+using UnityEngine;
+
 namespace FruitGarden
 {
     public class OutItem : Item
@@ -9,6 +12,40 @@ namespace FruitGarden
         void Start()
         {
         
+        }
+
+        protected override string typeName
+        {
+            get
+            {
+                return this._typeName;
+            }
+
+            set
+            {
+                this._typeName = value;
+            }
+        }
+
+        public override void Destroy()
+        {
+            if (this.destroying)
+            {
+                return;
+            }
+            this.destroying = true;
+            LevelManager.Instance.GameState = GameState.DESTROYING;
+            AppFacade.Instance.SendMessageCommand("ItemDestroy",
+                this);
+            this.transform.DOScale(Vector3.zero, Item.DESTROY_TIME).OnComplete(delegate {
+                int index = System.Array.IndexOf(this.square.OutItems, this);
+                if (index >= 0)
+                {
+                    this.square.OutItems[index] = null;
+                }
+                this.destroying = false;
+                UnityEngine.Object.Destroy(base.gameObject);
+            });
         }
 
         public override void SetItemData(BaseItemData baseData)

@@ -1,0 +1,54 @@
+// Stand-in for TTUI page framework: TTUIRoot ("UIRoot" > "Canvas" 720x1280 at (360,640) > NormalRoot, FixedRoot, PopupRoot, WordRoot; UICamera: orthographic, 1 unit = 1 screen px).
+using UnityEngine;
+
+namespace PribeZa.UI
+{
+    public class TTUIRoot : MonoBehaviour
+    {
+        static TTUIRoot m_Instance;
+
+        static TTUIRoot()
+        {
+            Engine.Resetting += () => m_Instance = null;
+        }
+
+        public static TTUIRoot Instance
+        {
+            get
+            {
+                if (m_Instance == null) InitRoot();
+                return m_Instance;
+            }
+        }
+
+        public GameObject Canvas;
+        public Transform normalRoot, fixedRoot, popupRoot, wordRoot;
+        public Camera uiCamera;
+
+        static void InitRoot()
+        {
+            GameObject go = new GameObject("UIRoot");
+            m_Instance = go.AddComponent<TTUIRoot>();
+            RectTransform canvas = CreateRect("Canvas", go.transform);
+            canvas.localPosition = new Vector3(360, 640, 0);
+            m_Instance.Canvas = canvas.gameObject;
+            m_Instance.normalRoot = CreateRect("NormalRoot", canvas);
+            m_Instance.fixedRoot = CreateRect("FixedRoot", canvas);
+            m_Instance.popupRoot = CreateRect("PopupRoot", canvas);
+            m_Instance.wordRoot = CreateRect("WordRoot", canvas);
+            Camera cam = new GameObject("UICamera").AddComponent<Camera>();
+            cam.transform.SetParent(go.transform, false);
+            cam.transform.localPosition = new Vector3(360, 640, -100);
+            cam.orthographicSize = 640;
+            m_Instance.uiCamera = cam;
+        }
+
+        static RectTransform CreateRect(string name, Transform parent)
+        {
+            RectTransform rt = (RectTransform)new GameObject(name, typeof(RectTransform)).transform;
+            rt.SetParent(parent, false);
+            rt.sizeDelta = new Vector2(720, 1280);
+            return rt;
+        }
+    }
+}

@@ -1,0 +1,56 @@
+// Stand-in for UnityEngine (the Unity engine): Input (mouse and keys, fed by the host through SetMouse/PressKey), KeyCode
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Input
+    {
+        static readonly Queue<(Vector3, bool)> mouse = new Queue<(Vector3, bool)>();
+        static HashSet<KeyCode> pressed = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>();
+        static bool held, down, up;
+
+        public static Vector3 mousePosition { get; private set; }
+
+        public static void SetMouse(Vector3 screenPos, bool held) => mouse.Enqueue((screenPos, held));
+        public static void PressKey(KeyCode k) => pressed.Add(k);
+
+        public static bool GetMouseButtonDown(int button) => button == 0 && down;
+        public static bool GetMouseButtonUp(int button) => button == 0 && up;
+        public static bool GetMouseButton(int button) => button == 0 && held;
+        public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
+        public static bool GetKey(KeyCode key) => keys.Contains(key);
+
+        internal static void Begin()
+        {
+            if (mouse.Count > 0)
+            {
+                var (p, h) = mouse.Dequeue();
+                mousePosition = p; down = h && !held; up = !h && held; held = h;
+            }
+            keys = pressed;
+            pressed = new HashSet<KeyCode>();
+        }
+
+        internal static void End()
+        {
+            down = up = false;
+            keys.Clear();
+        }
+
+        internal static void Clear()
+        {
+            mouse.Clear(); pressed.Clear(); keys.Clear();
+            held = down = up = false;
+            mousePosition = Vector3.zero;
+        }
+    }
+
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+        Mouse0 = 323
+    }
+}

@@ -1,0 +1,65 @@
+// Stand-in for UnityEngine (the Unity engine): Debug (to stderr), Application (not Android, not the editor), Screen (720x1280), attributes, AndroidJavaClass/AndroidJavaObject (inert off Android)
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message) => Console.Error.WriteLine(message);
+        public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
+        public static void LogWarning(object message) => Log(message);
+        public static void LogError(object message) { Engine.Errors++; Log(message); }
+        public static void LogException(Exception exception) => LogError(exception);
+    }
+
+    public enum RuntimePlatform
+    {
+        WindowsPlayer = 2, LinuxPlayer = 13, Android = 11
+    }
+
+    public static class Application
+    {
+        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static bool isEditor => false;
+    }
+
+    public static class Screen
+    {
+        public static int width => 720;
+        public static int height => 1280;
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HideInInspector : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
+    public sealed class RequireComponent : Attribute
+    {
+        internal readonly Type[] types;
+        public RequireComponent(Type type, Type type2 = null, Type type3 = null) { types = new[] { type, type2, type3 }; }
+    }
+
+    public class AndroidJavaObject : IDisposable
+    {
+        public AndroidJavaObject(string className, params object[] args) { }
+        public T Get<T>(string fieldName) => default;
+        public T GetStatic<T>(string fieldName) => default;
+        public void Call(string methodName, params object[] args) { }
+        public T Call<T>(string methodName, params object[] args) => default;
+        public void CallStatic(string methodName, params object[] args) { }
+        public T CallStatic<T>(string methodName, params object[] args) => default;
+        public void Dispose() { }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className) { }
+    }
+}

@@ -1,0 +1,27 @@
+using FruitGarden;
+using LuaFramework;
+using UnityEngine;
+using Xunit;
+
+namespace FruitGarden.Tests
+{
+    public class LaunchTests
+    {
+        [Fact]
+        public void FirstLaunchShowsHomePageAndStoresStartValues()
+        {
+            using Game game = new Game();
+            string screen = game.Run("wait 2", "show");
+            Assert.Contains("page HomePage", screen);
+            Assert.DoesNotContain("error", screen);
+            Assert.Equal(0, game.Errors);
+            Assert.Equal(1, PlayerPrefs.GetInt(InitScript.FIRST_LAUNCH, -1));
+            Assert.Equal(1, InitScript.GetCurrentLevel());
+            Assert.Equal(AppConst.CoinCount, InitScript.GetCoinsCount());
+            Assert.Equal(AppConst.Prop1Count, PlayerPrefs.GetInt(PropType.HAMMER + "count", -1));
+            Assert.Equal(AppConst.Prop2Count, PlayerPrefs.GetInt(PropType.CROSS + "count", -1));
+            Assert.Equal(AppConst.Prop3Count, PlayerPrefs.GetInt(PropType.COLORFUL + "count", -1));
+            Assert.Contains("\"" + InitScript.COINS + "\"", System.IO.File.ReadAllText(game.Prefs));
+        }
+    }
+}
