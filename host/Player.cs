@@ -21,7 +21,7 @@ namespace FruitGarden.Host
         {
             this.output = output;
             Engine.Reset();
-            PlayerPrefs.FilePath = prefs ?? Environment.GetEnvironmentVariable("FRUITGARDEN_PREFS") ?? "playerprefs.json";
+            PlayerPrefs.FilePath = prefs;
             new GameObject("GameManager").AddComponent<LuaFramework.Main>();
             Engine.Step();
         }
