@@ -26,7 +26,7 @@ namespace UnityEngine
                 foreach (var g in Roots.ToArray()) DestroyNow(g);
             }
             Roots.Clear(); behaviours.Clear(); coroutines.Clear(); pending.Clear();
-            frame = 0; Time.time = Time.deltaTime = 0; Time.frameCount = 0;
+            frame = 0; Time.time = Time.deltaTime = 0; 
             Input.Clear(); Resources.cache.Clear(); PlayerPrefs.data = null;
             Resetting?.Invoke();
         }
@@ -40,7 +40,7 @@ namespace UnityEngine
         public static void Step()
         {
             frame++;
-            Time.frameCount = (int)frame; Time.time = (float)(frame * (double)FrameTime); Time.deltaTime = FrameTime;
+            Time.time = (float)(frame * (double)FrameTime); Time.deltaTime = FrameTime;
             Input.Begin();
             behaviours.RemoveAll(b => b.dead);
             foreach (var b in behaviours.ToArray())
@@ -161,9 +161,6 @@ namespace UnityEngine
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime => deltaTime;
-        public static float unscaledTime => time;
-        public static float realtimeSinceStartup => time;
-        public static int frameCount { get; internal set; }
     }
 
     public class YieldInstruction
@@ -188,14 +185,6 @@ namespace UnityEngine
         internal float until;
         internal long frame;
         internal bool done, eof;
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
     }
 
     public class AsyncOperation : YieldInstruction

@@ -7,7 +7,7 @@ namespace UnityEngine
     {
         static readonly Queue<(Vector3, bool)> mouse = new Queue<(Vector3, bool)>();
         static HashSet<KeyCode> pressed = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>();
-        static bool held, down, up;
+        static bool held, down;
 
         public static Vector3 mousePosition { get; private set; }
 
@@ -15,7 +15,6 @@ namespace UnityEngine
         public static void PressKey(KeyCode k) => pressed.Add(k);
 
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
-        public static bool GetMouseButtonUp(int button) => button == 0 && up;
         public static bool GetMouseButton(int button) => button == 0 && held;
         public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
         public static bool GetKey(KeyCode key) => keys.Contains(key);
@@ -25,7 +24,7 @@ namespace UnityEngine
             if (mouse.Count > 0)
             {
                 var (p, h) = mouse.Dequeue();
-                mousePosition = p; down = h && !held; up = !h && held; held = h;
+                mousePosition = p; down = h && !held; held = h;
             }
             keys = pressed;
             pressed = new HashSet<KeyCode>();
@@ -33,14 +32,14 @@ namespace UnityEngine
 
         internal static void End()
         {
-            down = up = false;
+            down = false;
             keys.Clear();
         }
 
         internal static void Clear()
         {
             mouse.Clear(); pressed.Clear(); keys.Clear();
-            held = down = up = false;
+            held = down = false;
             mousePosition = Vector3.zero;
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (the Unity engine): Camera (orthographic screen/world mapping), Canvas, Renderer, SpriteRenderer, SpriteMask, Sprite, Texture2D, Animation, ParticleSystem (nothing is drawn)
+// Stand-in for UnityEngine (the Unity engine): Camera (orthographic screen/world mapping), Renderer, SpriteRenderer, SpriteMask, Sprite, Texture2D, Animation, ParticleSystem (nothing is drawn)
 namespace UnityEngine
 {
     public sealed class Camera : Behaviour
@@ -14,7 +14,7 @@ namespace UnityEngine
                 Camera tagged = null, first = null;
                 foreach (var c in Engine.Scene<Camera>())
                 {
-                    if (c.isActiveAndEnabled && c.CompareTag("MainCamera") && (tagged is null || c.id < tagged.id)) tagged = c;
+                    if (c.isActiveAndEnabled && c.tag == "MainCamera" && (tagged is null || c.id < tagged.id)) tagged = c;
                     if (first is null || c.id < first.id) first = c;
                 }
                 return tagged ?? first;
@@ -34,12 +34,6 @@ namespace UnityEngine
             var c = transform.position;
             return new Vector3((w.x - c.x) * Unit + Screen.width / 2f, (w.y - c.y) * Unit + Screen.height / 2f, w.z - c.z);
         }
-    }
-
-    public class Canvas : Behaviour
-    {
-        public Camera worldCamera;
-        public int sortingOrder;
     }
 
     public class Renderer : Component
@@ -68,11 +62,10 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { texture = texture, rect = rect, name = texture.name };
+            new Sprite { name = texture.name, rect = rect };
     }
 
     public class Texture2D : Object
@@ -88,7 +81,6 @@ namespace UnityEngine
         public int width { get; }
         public int height { get; }
         public void SetPixel(int x, int y, Color color) => pixels[y * width + x] = color;
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
         public void Apply() { }
     }
 

@@ -1,11 +1,10 @@
 // Stand-in for UnityEngine (the Unity engine): Transform and RectTransform (hierarchy, local/world space, Find by path, siblings), RectTransformUtility
 using System;
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Transform p;
         internal readonly List<Transform> kids = new List<Transform>();
@@ -17,7 +16,6 @@ namespace UnityEngine
         }
 
         public Vector3 localPosition { get => lp; set => lp = value; }
-        public Quaternion localRotation { get => lr; set => lr = value; }
         public Vector3 localScale { get => ls; set => ls = value; }
         public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
         public Transform parent { get => p; set => SetParent(value); }
@@ -102,8 +100,6 @@ namespace UnityEngine
             p = null;
         }
 
-        public int GetSiblingIndex() => p is null ? Engine.Roots.IndexOf(go) : p.kids.IndexOf(this);
-
         public void SetSiblingIndex(int index)
         {
             if (p is null)
@@ -119,9 +115,6 @@ namespace UnityEngine
         }
 
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-
-        public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
     }
 
     public sealed class RectTransform : Transform
