@@ -9,7 +9,7 @@ using Xunit;
 namespace FruitGarden.Tests
 {
     /// <summary>
-    /// A fresh game on an empty PlayerPrefs file, driven through the host's Player.
+    /// A fresh game on an empty PlayerPrefs file (or on the given one), driven through the host's Player.
     /// </summary>
     public sealed class Game : IDisposable
     {
@@ -18,8 +18,9 @@ namespace FruitGarden.Tests
         private readonly Player player;
         private readonly int errors = Engine.Errors;
 
-        public Game()
+        public Game(string prefs = null)
         {
+            Prefs = prefs ?? Prefs;
             player = new Player(output, Prefs);
         }
 

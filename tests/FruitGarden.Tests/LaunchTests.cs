@@ -23,5 +23,21 @@ namespace FruitGarden.Tests
             Assert.Equal(AppConst.Prop3Count, PlayerPrefs.GetInt(PropType.COLORFUL + "count", -1));
             Assert.Contains("\"" + InitScript.COINS + "\"", System.IO.File.ReadAllText(game.Prefs));
         }
+
+        [Fact]
+        public void SecondLaunchKeepsWhatWasSaved()
+        {
+            using Game first = new Game();
+            first.Run("wait 2");
+            InitScript.AddCoinsCount(-123);
+            PlayerPrefs.SetInt(InitScript.CURRENT_LEVEL, 7);
+            using Game second = new Game(first.Prefs);
+            string screen = second.Run("wait 2", "show");
+            Assert.Contains("page HomePage", screen);
+            Assert.Equal(7, InitScript.CurrentLevel);
+            Assert.Equal(AppConst.CoinCount - 123, InitScript.GetCoinsCount());
+            Assert.Equal(AppConst.Prop1Count, PlayerPrefs.GetInt(PropType.HAMMER + "count", -1));
+            Assert.Equal(0, second.Errors);
+        }
     }
 }
