@@ -87,7 +87,6 @@ namespace FruitGarden.Tests
                 {
                     if (b != null && a.MiddleItem.baseData.id == 0 && b.MiddleItem.baseData.id == 0 && (Lines(a, b, a) || Lines(a, b, b)))
                     {
-                        Console.WriteLine($"move {a.row},{a.col} {b.row},{b.col}");
                         Swap(game, a.row, a.col, b.row, b.col);
                         return;
                     }
@@ -232,7 +231,6 @@ namespace FruitGarden.Tests
             {
                 Assert.False(LM.IsLose);
                 AnyMove(game);
-                Console.WriteLine("remain " + countdown.remainData.remain + " " + LM.GameState + " " + LM.gameData.remainStep + " d " + (countdown == null));
             }
             Assert.True(LM.IsLose);
             Assert.Contains("page GameFailedPage", game.Run("wait 1", "show"));

@@ -40,6 +40,11 @@ namespace FruitGarden.Tests
         static void Sdk(int id, int value) => typeof(SDKManager).GetMethod("OnSDKMessage", BindingFlags.NonPublic | BindingFlags.Instance)
             .Invoke(AppFacade.Instance.GetManager<SDKManager>("SDKManager"), new object[] { "{\"ID\":" + id + ",\"intValue\":" + value + "}" });
 
+        static void Settle(Game game)
+        {
+            for (int i = 0; i < 10 && LevelManager.Instance.GameState != GameState.PLAYING; i++) game.Run("wait 1");
+        }
+
         static int Color(Square s) => s.MiddleItem.baseData.color;
 
         /// <summary>A neighbour swap that makes a line of three (checked on the colours only).</summary>
@@ -88,16 +93,19 @@ namespace FruitGarden.Tests
             Assert.Contains("button " + Banner + "hammer: 2", game.Run("click " + Banner + "hammer", Tap(lm.GetSquare(3, 3)), "wait 3", "show"));
             Assert.True(hit == null);
 
+            Settle(game);
             List<MiddleItem> cross = Enumerable.Range(0, 8).SelectMany(i => new[] { lm.GetSquare(2, i).MiddleItem, lm.GetSquare(i, 5).MiddleItem }).ToList();
             Assert.Contains("button " + Banner + "cross: 2", game.Run("click " + Banner + "cross", Tap(lm.GetSquare(2, 5)), "wait 4", "show"));
             Assert.All(cross, m => Assert.True(m == null));
 
-            int color = Color(lm.GetSquare(6, 1));
+            Settle(game);
+            Square fruit = lm.GetAllSquares().Last(s => s.MiddleItem.baseData.id == 0);
+            int color = Color(fruit);
             List<MiddleItem> same = lm.GetAllSquares().Where(s => s.MiddleItem.baseData.id == 0 && Color(s) == color).Select(s => s.MiddleItem).ToList();
             List<MiddleItem> other = lm.GetAllSquares().Select(s => s.MiddleItem).Except(same).ToList();
-            game.Run("click " + Banner + "colorful", Tap(lm.GetSquare(6, 1)), "wait 0.1");
+            game.Run("click " + Banner + "colorful", Tap(fruit), "wait 1.7");
             Assert.All(same, m => Assert.True(m == null || m.destroying));
-            Assert.Contains(other, m => m != null && !m.destroying);
+            Assert.All(other, m => Assert.False(m == null || m.destroying));
             Assert.Contains("button " + Banner + "colorful: 2", game.Run("wait 4", "show"));
             Assert.Equal(2, PlayerPrefs.GetInt("COLORFULcount", 0));
             Assert.Equal(22, lm.gameData.remainStep);

@@ -283,7 +283,7 @@ namespace FruitGarden
         /// 设置病毒生长标志位（禁止再次生长）
         /// </summary>
         public void SetVirusGrowFlag(bool flag) {
-            VirusCanGrow = true;
+            VirusCanGrow = false;
         }
 
         /// <summary>
@@ -978,7 +978,7 @@ namespace FruitGarden
                     if (one != null && two != null) {
                         SetAsDoor(one, 0);
                         SetAsDoor(two, 1);
-
+                        doorMap[one.row, one.col] = info;
                         doorMap2[two.row, two.col] = info;
                     }
                 }
