@@ -120,13 +120,21 @@ namespace FruitGarden.Tests
         public void LockOilAndJellyCoverAndCount()
         {
             using Game game = Play(3);
-            Item locked = Sq(1, 1).MiddleItem, oiled = Sq(1, 4).MiddleItem, left = Sq(1, 0).MiddleItem;
-            game.Run(Tap(Sq(1, 1)), Tap(Sq(1, 0)), Tap(Sq(1, 0)), Tap(Sq(1, 1)), "wait 1");
+            Item locked = Sq(1, 1).MiddleItem, left = Sq(1, 0).MiddleItem;
+            game.Run(Tap(Sq(1, 1)), Tap(Sq(1, 0)), Tap(Sq(1, 1)), "wait 1");
             Assert.Same(locked, Sq(1, 1).MiddleItem);
             Assert.Same(left, Sq(1, 0).MiddleItem);
             Assert.Equal("25", Hud(game, "MoveText"));
+            Swap(game, 2, 2, 3, 2);
+            Assert.NotNull(Sq(1, 1).CoverItem);
+            Assert.Same(locked, Sq(1, 1).MiddleItem);
+            Assert.NotNull(Sq(2, 1).MiddleItem);
+            Assert.Equal(0, game.Errors);
 
-            Swap(game, 0, 3, 1, 3);
+            using Game play = Play(3);
+            locked = Sq(1, 1).MiddleItem;
+            Item oiled = Sq(1, 4).MiddleItem;
+            Swap(play, 0, 3, 1, 3);
             Assert.Null(Sq(1, 1).CoverItem);
             Assert.Same(locked, Sq(1, 1).MiddleItem);
             Assert.Null(Sq(1, 4).CoverItem);
@@ -135,9 +143,9 @@ namespace FruitGarden.Tests
             Assert.Equal("jelly_0", SpriteOf(Sq(1, 2).BottomItem));
             Assert.Null(Sq(1, 3).BottomItem);
             Assert.Equal(new[] { 4, 1, 0 }, LM.gameData.targetCount);
-            Assert.Equal("24", Hud(game, "MoveText"));
-            Assert.Equal("4", Hud(game, "target1/Text"));
-            Assert.Equal(0, game.Errors);
+            Assert.Equal("24", Hud(play, "MoveText"));
+            Assert.Equal("4", Hud(play, "target1/Text"));
+            Assert.Equal(0, play.Errors);
         }
 
         [Fact]

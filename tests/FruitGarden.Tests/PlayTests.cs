@@ -49,8 +49,19 @@ namespace FruitGarden.Tests
         static void Swap(Game game, int r1, int c1, int r2, int c2)
         {
             game.Run(Tap(r1, c1), Tap(r2, c2), "wait 0.25");
-            Until(game, () => LM.GameState == GameState.PLAYING);
+            Until(game, () => LM.GameState == GameState.PLAYING || LM.GameState == GameState.OVER);
         }
+
+        /// <summary>Plays a line of three plain fruits of colour 0 (not a target of level 2) on a painted board.</summary>
+        static void Move(Game game)
+        {
+            Until(game, () => LM.GameState == GameState.PLAYING);
+            Paint(Base);
+            Put(7, 0, 0, 0); Put(7, 1, 0, 0); Put(7, 2, 0, 3); Put(6, 2, 0, 0);
+            Swap(game, 6, 2, 7, 2);
+        }
+
+        static string Page(Game game) => game.Run("show").Split('\n')[0];
 
         static Item Put(int r, int c, int id, int color)
         {
@@ -78,7 +89,7 @@ namespace FruitGarden.Tests
 
         static bool Gone(Item item) => item == null || item.destroying;
 
-        static int Color(int r, int c) => Sq(r, c)?.MiddleItem is MatchItem m && m.kinds == 0 && !m.destroying ? m.color : -1 - r * 100 - c;
+        static int Color(int r, int c) => Sq(r, c)?.MiddleItem is MatchItem m && m.kinds == 0 && !m.destroying ? m.color : -1000 - r * 100 - c;
 
         /// <summary>A line of three through (r, c) when the colours at a and b are swapped.</summary>
         static bool Line(int r, int c, (int, int) a, (int, int) b)
@@ -124,6 +135,210 @@ namespace FruitGarden.Tests
                 Assert.Equal("0", Hud(game.Run("show"), "ScoreText"));
                 Assert.False(HasLine());
             }
+        }
+
+        [Fact]
+        public void SwapsMatchScoreCountTargetsAndTakeMovesOrSwapBack()
+        {
+            using Game game = Play(2);
+            Paint(Base);
+            Item[] line = { Put(7, 0, 0, 1), Put(7, 1, 0, 1), Put(6, 2, 0, 1) };
+            Item under = Sq(7, 2).MiddleItem;
+            game.Run("wait 0.1");
+            Assert.False(HasLine());
+            Swap(game, 6, 2, 7, 2);
+            Assert.All(line, i => Assert.True(i == null));
+            Assert.Same(under, Sq(7, 2).MiddleItem);
+            Assert.All(LM.GetAllSquares(), s => Assert.NotNull(s.MiddleItem));
+            string screen = game.Run("wait 1", "show");
+            Assert.Equal("21", Hud(screen, "MoveText"));
+            Assert.True(LM.gameData.totalScore > 0);
+            Assert.Equal(LM.gameData.totalScore.ToString(), Hud(screen, "ScoreText"));
+            Assert.Equal(LM.gameData.targetCount[0].ToString(), Hud(screen, "Collect/target1/Text"));
+            Assert.True(LM.gameData.targetCount[0] <= 12);
+
+            Until(game, () => LM.GameState == GameState.PLAYING);
+            Paint(Base);
+            int score = LM.gameData.totalScore;
+            Item a = Sq(0, 0).MiddleItem, b = Sq(0, 1).MiddleItem;
+            game.Run(Tap(0, 0), Tap(0, 1), "wait 0.25");
+            Until(game, () => LM.GameState != GameState.SWITCHING && LM.GameState != GameState.RESWITCHING);
+            Assert.Same(a, Sq(0, 0).MiddleItem);
+            Assert.Same(b, Sq(0, 1).MiddleItem);
+            Assert.Equal(a.transform.position, Sq(0, 0).transform.position);
+            Assert.Equal("21", Hud(game.Run("show"), "MoveText"));
+            Assert.Equal(score, LM.gameData.totalScore);
+
+            Until(game, () => LM.GameState == GameState.PLAYING);
+            Paint(Base);
+            Put(7, 0, 0, 2); Put(7, 1, 0, 2); Put(7, 3, 0, 2); Put(6, 2, 0, 2);
+            Vector3 from = Camera.main.WorldToScreenPoint(Sq(6, 2).transform.position), to = Camera.main.WorldToScreenPoint(Sq(7, 2).transform.position);
+            game.Run(FormattableString.Invariant($"drag {from.x} {from.y} {to.x} {to.y}"), "wait 0.25");
+            Until(game, () => LM.GameState == GameState.PLAYING);
+            Assert.Equal(2, Sq(7, 2).MiddleItem.baseData.id);
+            Assert.Equal("20", Hud(game.Run("show"), "MoveText"));
+            Assert.Equal(0, game.Errors);
+        }
+
+        [Fact]
+        public void SpecialsFormAndCombineAsTheRulesSay()
+        {
+            using Game game = Play(2);
+            foreach ((int id, int[] cells) in new[] { (7, new[] { 7, 0, 7, 1, 6, 2, 5, 2, 7, 3 }), (8, new[] { 7, 0, 7, 1, 7, 3, 7, 4, 6, 2 }) })
+            {
+                Paint(Base);
+                for (int i = 0; i < cells.Length; i += 2)
+                {
+                    Put(cells[i], cells[i + 1], 0, 1);
+                }
+                Swap(game, cells[8], cells[9], 7, 2);
+                Assert.Equal(id, Sq(7, 2).MiddleItem.baseData.id);
+            }
+
+            Paint(Base);
+            Put(3, 3, 1, 0);
+            Put(3, 4, 2, 3);
+            List<Item> row = LM.GetAllSquares().Where(s => s.row == 3 || s.col == 3).Select(s => (Item)s.MiddleItem).ToList();
+            Item far = Sq(0, 0).MiddleItem;
+            Swap(game, 3, 3, 3, 4);
+            Assert.All(row, i => Assert.True(i == null));
+            Assert.False(far == null);
+
+            Paint(Base);
+            Put(3, 3, 8, 0);
+            Item[] ones = { Put(3, 4, 0, 1), Put(0, 0, 0, 1), Put(6, 6, 0, 1), Put(7, 1, 0, 1) };
+            far = Sq(0, 7).MiddleItem;
+            Swap(game, 3, 3, 3, 4);
+            Assert.All(ones, i => Assert.True(i == null));
+            Assert.False(far == null);
+
+            Paint(Base);
+            Put(3, 3, 7, 0);
+            Put(3, 4, 7, 3);
+            List<Item> sudoku = LM.GetAllSquares().Where(s => Math.Abs(s.row - 3) <= 2 && Math.Abs(s.col - 3) <= 2).Select(s => (Item)s.MiddleItem).ToList();
+            Vector3 cam = Camera.main.transform.position;
+            game.Run(Tap(3, 3), Tap(3, 4));
+            bool shook = false;
+            for (int i = 0; i < 30; i++)
+            {
+                game.Run("wait 0.034");
+                shook |= Camera.main.transform.position != cam;
+            }
+            Until(game, () => LM.GameState == GameState.PLAYING);
+            Assert.True(shook);
+            Assert.Equal(cam, Camera.main.transform.position);
+            Assert.All(sudoku, i => Assert.True(i == null));
+            Assert.Equal(0, game.Errors);
+        }
+
+        [Fact]
+        public void IdleShowsAWobblingMoveAndANoMoveBoardIsReshuffled()
+        {
+            using Game game = Play(2);
+            Paint(NoMove);
+            Assert.False(HasMove());
+            AI.Instance.OnCheckPossibleCombines();
+            game.Run("wait 0.3");
+            Assert.Equal("No_more_matching", TTUIRoot.Instance.wordRoot.GetChild(0).name.Replace("(Clone)", ""));
+            Until(game, () => LM.GameState == GameState.PLAYING);
+            Assert.True(HasMove());
+            Assert.False(HasLine());
+            Func<List<MiddleItem>> wobbling = () => LM.GetAllMiddleItems().Where(i => i.transform.localScale != i.originalScale).ToList();
+            game.Run("wait 1");
+            Assert.Empty(wobbling());
+            Until(game, () => wobbling().Count == 2);
+            List<MiddleItem> tips = wobbling();
+            Square a = tips[0].square, b = tips[1].square;
+            Assert.True(LM.IsNeighbor(a, b));
+            game.Run(Tap(a.row, a.col), Tap(b.row, b.col), "wait 0.6");
+            Assert.All(LM.GetAllMiddleItems().Where(i => !Gone(i)), i => Assert.Equal(i.originalScale, i.transform.localScale));
+            Until(game, () => LM.GameState == GameState.PLAYING);
+            Assert.Equal("21", Hud(game.Run("show"), "MoveText"));
+            Assert.Equal(0, game.Errors);
+        }
+
+        [Fact]
+        public void ReshuffleAlwaysLeavesAMoveAndNoLine()
+        {
+            using Game game = Play(2);
+            for (int seed = 0; seed < 8; seed++)
+            {
+                Until(game, () => LM.GameState == GameState.PLAYING);
+                Paint(seed % 2 == 0 ? NoMove : Base);
+                UnityEngine.Random.InitState(seed);
+                AI.Instance.OnFindNewMatch();
+                Assert.True(HasMove());
+                Assert.False(HasLine());
+            }
+        }
+
+        [Fact]
+        public void WinTurnsMovesIntoStripesShowsScoreAndStarsSavesAndOffersRetryNextClose()
+        {
+            using Game game = Play(2);
+            foreach (string button in new[] { "Frame/Button-close", "Frame/Button-retry", "Button-next" })
+            {
+                Until(game, () => LM.GameState == GameState.PLAYING);
+                Paint((r, c) => 1 + (r + c) % 2);
+                Put(3, 3, 8, 0);
+                Put(3, 4, 8, 0);
+                game.Run(Tap(3, 3), Tap(3, 4));
+                Until(game, () => LM.GetAllMiddleItems().Count(i => i.baseData.id == 1 || i.baseData.id == 2) >= 21 && LM.gameData.remainStep == 0);
+                Until(game, () => GameObject.Find("GameWinPage") != null && game.Run("show").Contains("GameWinPage/Frame/Button-close"));
+                string screen = game.Run("show");
+                Assert.Contains("text Frame/ScoreText: " + LM.gameData.totalScore + "\n", screen);
+                int stars = LM.GetCurrentStarCount();
+                Assert.InRange(stars, 1, 3);
+                Assert.Equal(stars, Enumerable.Range(1, 3).Count(i => GameObject.Find("GameWinPage").transform.Find("Frame/Stars/Star" + i + "/show").gameObject.activeSelf));
+                Assert.Equal(3, PlayerPrefs.GetInt(InitScript.CURRENT_LEVEL));
+                Assert.Equal(stars, PlayerPrefs.GetInt(InitScript.STAR_COUNT + 2));
+                Assert.True(PlayerPrefs.GetInt(InitScript.SCORE + 2) > 0);
+                game.Run("click " + UI + "GameWinPage/" + button, "wait 1");
+                if (button == "Frame/Button-close")
+                {
+                    screen = game.Run("show");
+                    string levels = UI + "GameLevelPage/LevelRoot/Scroll View/Viewport/Content/LevelPage1/";
+                    Assert.StartsWith("page GameLevelPage", screen);
+                    Assert.Contains(levels + "level_3: 3\n", screen);
+                    Assert.Contains(levels + "level_4: 4 (disabled)", screen);
+                    Assert.Equal(stars, Enumerable.Range(1, 3).Count(i => GameObject.Find("UIRoot").transform.Find(levels.Substring(7) + "level_2/Stars/star" + i + "/show").gameObject.activeInHierarchy));
+                    game.Run("click " + levels + "level_2", "wait 1");
+                }
+                Assert.Contains("text Frame/LevelText: 1-" + (button == "Button-next" ? 3 : 2) + "\n", game.Run("show"));
+                game.Run("click " + UI + "GiftPage/Frame/Button-Close");
+                Until(game, () => LM.GameState == GameState.PLAYING);
+                Assert.Equal(LM.data.moves.ToString(), Hud(game.Run("show"), "MoveText"));
+            }
+            Assert.Equal(3, LM.data.level);
+            Assert.Equal(0, game.Errors);
+        }
+
+        [Fact]
+        public void LoseWithNoMoveLeftShowsFailedPageThenRetryOrBack()
+        {
+            using Game game = Play(2);
+            foreach (string button in new[] { "Button-retry", "Button-back" })
+            {
+                while (LM.GameState != GameState.OVER)
+                {
+                    Move(game);
+                }
+                game.Run("wait 1");
+                Assert.Contains(LM.gameData.targetCount, n => n > 0);
+                Assert.Equal("page GameFailedPage", game.Run("show").Split('\n').First(l => l.StartsWith("page G") && !l.Contains("PlayPage")));
+                game.Run("click " + UI + "GameFailedPage/Frame/" + button, "wait 1");
+                if (button == "Button-retry")
+                {
+                    Assert.Contains("text Frame/LevelText: 1-2\n", game.Run("show"));
+                    game.Run("click " + UI + "GiftPage/Frame/Button-Close");
+                    Until(game, () => LM.GameState == GameState.PLAYING);
+                    Assert.Equal("22", Hud(game.Run("show"), "MoveText"));
+                }
+            }
+            string screen = game.Run("show");
+            Assert.StartsWith("page GameLevelPage", screen);
+            Assert.DoesNotContain("GameFailedPage", screen);
+            Assert.Equal(0, game.Errors);
         }
     }
 }
