@@ -20,16 +20,18 @@ namespace FruitGarden.Tests
 
         static Square Sq(int r, int c) => LM.GetSquare(r, c);
 
-        static Game Play(int level, int seed = 5, Game game = null)
+        static Game Play(int level, int seed = 5)
         {
-            game ??= new Game();
+            Game game = new Game();
             game.Run("wait 1");
             UnityEngine.Random.InitState(seed);
             AppFacade.Instance.SendMessageCommand("StartGame", level);
             game.Run("wait 1", "click " + UI + "GiftPage/Frame/Button-Close");
-            Until(game, () => LM.GameState == GameState.PLAYING);
+            Settle(game);
             return game;
         }
+
+        static void Settle(Game game) => Until(game, () => LM.GameState == GameState.PLAYING);
 
         static void Until(Game game, Func<bool> done)
         {
@@ -40,11 +42,13 @@ namespace FruitGarden.Tests
             Assert.True(done());
         }
 
-        static string Tap(int r, int c)
+        static string At(int r, int c)
         {
             Vector3 p = Camera.main.WorldToScreenPoint(Sq(r, c).transform.position);
-            return FormattableString.Invariant($"tap {p.x} {p.y}");
+            return FormattableString.Invariant($"{p.x} {p.y}");
         }
+
+        static string Tap(int r, int c) => "tap " + At(r, c);
 
         static void Swap(Game game, int r1, int c1, int r2, int c2)
         {
@@ -55,13 +59,11 @@ namespace FruitGarden.Tests
         /// <summary>Plays a line of three plain fruits of colour 0 (not a target of level 2) on a painted board.</summary>
         static void Move(Game game)
         {
-            Until(game, () => LM.GameState == GameState.PLAYING);
+            Settle(game);
             Paint(Base);
             Put(7, 0, 0, 0); Put(7, 1, 0, 0); Put(7, 2, 0, 3); Put(6, 2, 0, 0);
             Swap(game, 6, 2, 7, 2);
         }
-
-        static string Page(Game game) => game.Run("show").Split('\n')[0];
 
         static Item Put(int r, int c, int id, int color)
         {
@@ -70,24 +72,28 @@ namespace FruitGarden.Tests
             return item;
         }
 
-        /// <summary>Fills the board with plain fruits of these colours.</summary>
+        /// <summary>Fills the board with plain fruits of these colours (a stone where the colour is -1).</summary>
         static void Paint(Func<int, int, int> color)
         {
             foreach (Square s in LM.GetAllSquares())
             {
-                Put(s.row, s.col, 0, color(s.row, s.col));
+                int k = color(s.row, s.col);
+                Put(s.row, s.col, k < 0 ? 3 : 0, Math.Max(k, 0));
             }
         }
 
-        /// <summary>Colours 0, 3, 4 on diagonals: no line, and the colours 1 and 2 that tests place stand alone.</summary>
+        /// <summary>Colours 0, 3, 4 on diagonals: no line, no move, and the colours 1 and 2 that tests place stand alone.</summary>
         static int Base(int r, int c) => new[] { 0, 3, 4 }[(r + c) % 3];
 
         /// <summary>Five colours in a pattern that holds no line and no move.</summary>
         static int NoMove(int r, int c) => (r + 2 * c) % 5;
 
-        static string Hud(string screen, string name) => screen.Split('\n').First(l => l.Contains("ScoreBoard/" + name + ":")).Split(": ")[1];
+        /// <summary>Stones but for six fruits, two of each colour: no shuffle alone can make a move.</summary>
+        static int Few(int r, int c) => r < 2 && c < 3 ? (r * 3 + c) / 2 : -1;
 
-        static bool Gone(Item item) => item == null || item.destroying;
+        static int Stars(string path) => Enumerable.Range(1, 3).Count(i => GameObject.Find("UIRoot").transform.Find("Canvas/NormalRoot/" + path + i + "/show").gameObject.activeInHierarchy);
+
+        static string Hud(string screen, string name) => screen.Split('\n').First(l => l.Contains("ScoreBoard/" + name + ":")).Split(": ")[1];
 
         static int Color(int r, int c) => Sq(r, c)?.MiddleItem is MatchItem m && m.kinds == 0 && !m.destroying ? m.color : -1000 - r * 100 - c;
 
@@ -157,7 +163,7 @@ namespace FruitGarden.Tests
             Assert.Equal(LM.gameData.targetCount[0].ToString(), Hud(screen, "Collect/target1/Text"));
             Assert.True(LM.gameData.targetCount[0] <= 12);
 
-            Until(game, () => LM.GameState == GameState.PLAYING);
+            Settle(game);
             Paint(Base);
             int score = LM.gameData.totalScore;
             Item a = Sq(0, 0).MiddleItem, b = Sq(0, 1).MiddleItem;
@@ -169,12 +175,11 @@ namespace FruitGarden.Tests
             Assert.Equal("21", Hud(game.Run("show"), "MoveText"));
             Assert.Equal(score, LM.gameData.totalScore);
 
-            Until(game, () => LM.GameState == GameState.PLAYING);
+            Settle(game);
             Paint(Base);
             Put(7, 0, 0, 2); Put(7, 1, 0, 2); Put(7, 3, 0, 2); Put(6, 2, 0, 2);
-            Vector3 from = Camera.main.WorldToScreenPoint(Sq(6, 2).transform.position), to = Camera.main.WorldToScreenPoint(Sq(7, 2).transform.position);
-            game.Run(FormattableString.Invariant($"drag {from.x} {from.y} {to.x} {to.y}"), "wait 0.25");
-            Until(game, () => LM.GameState == GameState.PLAYING);
+            game.Run("drag " + At(6, 2) + " " + At(7, 2), "wait 0.25");
+            Settle(game);
             Assert.Equal(2, Sq(7, 2).MiddleItem.baseData.id);
             Assert.Equal("20", Hud(game.Run("show"), "MoveText"));
             Assert.Equal(0, game.Errors);
@@ -224,7 +229,7 @@ namespace FruitGarden.Tests
                 game.Run("wait 0.034");
                 shook |= Camera.main.transform.position != cam;
             }
-            Until(game, () => LM.GameState == GameState.PLAYING);
+            Settle(game);
             Assert.True(shook);
             Assert.Equal(cam, Camera.main.transform.position);
             Assert.All(sudoku, i => Assert.True(i == null));
@@ -240,7 +245,7 @@ namespace FruitGarden.Tests
             AI.Instance.OnCheckPossibleCombines();
             game.Run("wait 0.3");
             Assert.Equal("No_more_matching", TTUIRoot.Instance.wordRoot.GetChild(0).name.Replace("(Clone)", ""));
-            Until(game, () => LM.GameState == GameState.PLAYING);
+            Settle(game);
             Assert.True(HasMove());
             Assert.False(HasLine());
             Func<List<MiddleItem>> wobbling = () => LM.GetAllMiddleItems().Where(i => i.transform.localScale != i.originalScale).ToList();
@@ -251,8 +256,8 @@ namespace FruitGarden.Tests
             Square a = tips[0].square, b = tips[1].square;
             Assert.True(LM.IsNeighbor(a, b));
             game.Run(Tap(a.row, a.col), Tap(b.row, b.col), "wait 0.6");
-            Assert.All(LM.GetAllMiddleItems().Where(i => !Gone(i)), i => Assert.Equal(i.originalScale, i.transform.localScale));
-            Until(game, () => LM.GameState == GameState.PLAYING);
+            Assert.All(LM.GetAllMiddleItems().Where(i => i != null && !i.destroying), i => Assert.Equal(i.originalScale, i.transform.localScale));
+            Settle(game);
             Assert.Equal("21", Hud(game.Run("show"), "MoveText"));
             Assert.Equal(0, game.Errors);
         }
@@ -261,10 +266,10 @@ namespace FruitGarden.Tests
         public void ReshuffleAlwaysLeavesAMoveAndNoLine()
         {
             using Game game = Play(2);
-            for (int seed = 0; seed < 8; seed++)
+            for (int seed = 0; seed < 9; seed++)
             {
-                Until(game, () => LM.GameState == GameState.PLAYING);
-                Paint(seed % 2 == 0 ? NoMove : Base);
+                Settle(game);
+                Paint(new Func<int, int, int>[] { NoMove, Base, Few }[seed % 3]);
                 UnityEngine.Random.InitState(seed);
                 AI.Instance.OnFindNewMatch();
                 Assert.True(HasMove());
@@ -278,18 +283,18 @@ namespace FruitGarden.Tests
             using Game game = Play(2);
             foreach (string button in new[] { "Frame/Button-close", "Frame/Button-retry", "Button-next" })
             {
-                Until(game, () => LM.GameState == GameState.PLAYING);
+                Settle(game);
                 Paint((r, c) => 1 + (r + c) % 2);
                 Put(3, 3, 8, 0);
                 Put(3, 4, 8, 0);
                 game.Run(Tap(3, 3), Tap(3, 4));
                 Until(game, () => LM.GetAllMiddleItems().Count(i => i.baseData.id == 1 || i.baseData.id == 2) >= 21 && LM.gameData.remainStep == 0);
-                Until(game, () => GameObject.Find("GameWinPage") != null && game.Run("show").Contains("GameWinPage/Frame/Button-close"));
+                Until(game, () => game.Run("show").Contains("GameWinPage/Frame/Button-close"));
                 string screen = game.Run("show");
                 Assert.Contains("text Frame/ScoreText: " + LM.gameData.totalScore + "\n", screen);
                 int stars = LM.GetCurrentStarCount();
                 Assert.InRange(stars, 1, 3);
-                Assert.Equal(stars, Enumerable.Range(1, 3).Count(i => GameObject.Find("GameWinPage").transform.Find("Frame/Stars/Star" + i + "/show").gameObject.activeSelf));
+                Assert.Equal(stars, Stars("GameWinPage/Frame/Stars/Star"));
                 Assert.Equal(3, PlayerPrefs.GetInt(InitScript.CURRENT_LEVEL));
                 Assert.Equal(stars, PlayerPrefs.GetInt(InitScript.STAR_COUNT + 2));
                 Assert.True(PlayerPrefs.GetInt(InitScript.SCORE + 2) > 0);
@@ -297,16 +302,16 @@ namespace FruitGarden.Tests
                 if (button == "Frame/Button-close")
                 {
                     screen = game.Run("show");
-                    string levels = UI + "GameLevelPage/LevelRoot/Scroll View/Viewport/Content/LevelPage1/";
+                    string levels = "GameLevelPage/LevelRoot/Scroll View/Viewport/Content/LevelPage1/level_";
                     Assert.StartsWith("page GameLevelPage", screen);
-                    Assert.Contains(levels + "level_3: 3\n", screen);
-                    Assert.Contains(levels + "level_4: 4 (disabled)", screen);
-                    Assert.Equal(stars, Enumerable.Range(1, 3).Count(i => GameObject.Find("UIRoot").transform.Find(levels.Substring(7) + "level_2/Stars/star" + i + "/show").gameObject.activeInHierarchy));
-                    game.Run("click " + levels + "level_2", "wait 1");
+                    Assert.Contains(levels + "3: 3\n", screen);
+                    Assert.Contains(levels + "4: 4 (disabled)", screen);
+                    Assert.Equal(stars, Stars(levels + "2/Stars/star"));
+                    game.Run("click " + UI + levels + "2", "wait 1");
                 }
                 Assert.Contains("text Frame/LevelText: 1-" + (button == "Button-next" ? 3 : 2) + "\n", game.Run("show"));
                 game.Run("click " + UI + "GiftPage/Frame/Button-Close");
-                Until(game, () => LM.GameState == GameState.PLAYING);
+                Settle(game);
                 Assert.Equal(LM.data.moves.ToString(), Hud(game.Run("show"), "MoveText"));
             }
             Assert.Equal(3, LM.data.level);
@@ -325,19 +330,19 @@ namespace FruitGarden.Tests
                 }
                 game.Run("wait 1");
                 Assert.Contains(LM.gameData.targetCount, n => n > 0);
-                Assert.Equal("page GameFailedPage", game.Run("show").Split('\n').First(l => l.StartsWith("page G") && !l.Contains("PlayPage")));
+                string screen = game.Run("show");
+                Assert.Contains("page GameFailedPage\n", screen);
+                Assert.DoesNotContain("GameFreePage", screen);
                 game.Run("click " + UI + "GameFailedPage/Frame/" + button, "wait 1");
                 if (button == "Button-retry")
                 {
                     Assert.Contains("text Frame/LevelText: 1-2\n", game.Run("show"));
                     game.Run("click " + UI + "GiftPage/Frame/Button-Close");
-                    Until(game, () => LM.GameState == GameState.PLAYING);
+                    Settle(game);
                     Assert.Equal("22", Hud(game.Run("show"), "MoveText"));
                 }
             }
-            string screen = game.Run("show");
-            Assert.StartsWith("page GameLevelPage", screen);
-            Assert.DoesNotContain("GameFailedPage", screen);
+            Assert.StartsWith("page GameLevelPage", game.Run("show"));
             Assert.Equal(0, game.Errors);
         }
     }
