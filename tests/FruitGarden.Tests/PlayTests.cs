@@ -319,6 +319,32 @@ namespace FruitGarden.Tests
         }
 
         [Fact]
+        public void RateLevelShowsTheRatePageOnceAndItsButtonClosesIt()
+        {
+            using Game game = Play(2);
+            for (int i = 0; i < 2; i++)
+            {
+                LM.data.level = 21;
+                Paint((r, c) => 1 + (r + c) % 2);
+                Put(3, 3, 8, 0);
+                Put(3, 4, 8, 0);
+                game.Run(Tap(3, 3), Tap(3, 4));
+                Until(game, () => game.Run("show").Contains("GameWinPage/Frame/Button-close"));
+                Assert.Equal(i == 0, game.Run("show").Contains("page GradePage"));
+                if (i == 0)
+                {
+                    game.Run("click " + UI + "GradePage/Frame/Button-Free", "wait 1");
+                    Assert.DoesNotContain("page GradePage", game.Run("show"));
+                }
+                game.Run("click " + UI + "GameWinPage/Frame/Button-close", "wait 1");
+                AppFacade.Instance.SendMessageCommand("StartGame", 2);
+                game.Run("wait 1", "click " + UI + "GiftPage/Frame/Button-Close");
+                Settle(game);
+            }
+            Assert.Equal(0, game.Errors);
+        }
+
+        [Fact]
         public void LoseWithNoMoveLeftShowsFailedPageThenRetryOrBack()
         {
             using Game game = Play(2);
