@@ -26,12 +26,12 @@ namespace DG.Tweening
             });
         }
 
-        static Tweener Wave(Component target, float duration, Func<Vector3> get, Action<Vector3> set, Vector3 v, int vibrato, float back, bool fadeOut, bool shake)
+        static Tweener Wave(Component target, float duration, Func<Vector3> get, Action<Vector3> set, Vector3 v, int vibrato, float back, bool shake)
         {
             int n = Math.Max(2, (int)(vibrato * duration));
             return V3(target, duration, get, set, (s, p) =>
             {
-                float w = MathF.PI * n * p, a = fadeOut ? 1 - p : 1, x = MathF.Sin(w);
+                float w = MathF.PI * n * p, a = 1 - p, x = MathF.Sin(w);
                 if (x < 0) x *= back;
                 return s + new Vector3(v.x * x, v.y * (shake ? MathF.Sin(2 * w) : x), v.z * x) * a;
             }).SetEase(Ease.Linear);
@@ -78,18 +78,18 @@ namespace DG.Tweening
 
         public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1)
         {
-            return Wave(target, duration, () => target.localScale, v => target.localScale = v, punch, vibrato, elasticity, true, false);
+            return Wave(target, duration, () => target.localScale, v => target.localScale = v, punch, vibrato, elasticity, false);
         }
 
         public static Tweener DOShakeScale(this Transform target, float duration, float strength = 1, int vibrato = 10, float randomness = 90, bool fadeOut = true)
         {
-            return Wave(target, duration, () => target.localScale, v => target.localScale = v, new Vector3(strength, strength, strength), vibrato, 1, fadeOut, true);
+            return Wave(target, duration, () => target.localScale, v => target.localScale = v, new Vector3(strength, strength, strength), vibrato, 1, true);
         }
 
         public static Tweener DOShakePosition(this Camera target, float duration, float strength = 3, int vibrato = 10, float randomness = 90, bool fadeOut = true)
         {
             Transform t = target.transform;
-            return Wave(target, duration, () => t.localPosition, v => t.localPosition = v, new Vector3(strength, strength, 0), vibrato, 1, fadeOut, true);
+            return Wave(target, duration, () => t.localPosition, v => t.localPosition = v, new Vector3(strength, strength, 0), vibrato, 1, true);
         }
 
         public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)

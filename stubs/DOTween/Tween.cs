@@ -1,4 +1,4 @@
-// Stand-in for DOTween (DG.Tweening): Tween, Tweener, Sequence, DOTween, Ease, LoopType, RotateMode, TweenCallback, settings (tweens run on game time)
+// Stand-in for DOTween (DG.Tweening): Tween, Tweener, Sequence, DOTween, Ease, RotateMode, TweenCallback, settings (tweens run on game time)
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,8 +11,6 @@ namespace DG.Tweening
 
     public enum Ease { Linear, OutQuad, InOutQuad, OutExpo, InOutExpo, OutBack, InOutBack, OutBounce }
 
-    public enum LoopType { Restart, Yoyo }
-
     public enum RotateMode { Fast, LocalAxisAdd }
 
     public abstract class Tween
@@ -20,7 +18,6 @@ namespace DG.Tweening
         internal UnityEngine.Object target;
         internal float dur, delay, elapsed, pos;
         internal int loops = 1;
-        internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
         internal bool playing = true, started, complete, killed, autoKill = true, locked;
         internal TweenCallback onComplete, onUpdate;
@@ -51,7 +48,7 @@ namespace DG.Tweening
             bool end = pos >= full;
             int n = end ? Math.Max(loops, 1) - 1 : (int)(pos / dur);
             float t = end ? dur : pos - n * dur;
-            Apply(loopType == LoopType.Yoyo && n % 2 == 1 ? dur - t : t);
+            Apply(t);
             Call(onUpdate);
             if (end)
             {
@@ -75,7 +72,7 @@ namespace DG.Tweening
             pos = 0;
             complete = false;
             playing = true;
-            elapsed = includeDelay ? 0 : delay;
+            elapsed = 0;
         }
     }
 
@@ -237,11 +234,9 @@ namespace DG.Tweening
             return t;
         }
 
-        public static T SetLoops<T>(this T t, int loops, LoopType loopType = LoopType.Restart) where T : Tween
+        public static T SetLoops<T>(this T t, int loops) where T : Tween
         {
-            if (t.locked) return t;
-            t.loops = loops < -1 ? -1 : loops == 0 ? 1 : loops;
-            t.loopType = loopType;
+            if (!t.locked) t.loops = loops < -1 ? -1 : loops == 0 ? 1 : loops;
             return t;
         }
 

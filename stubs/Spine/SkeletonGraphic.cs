@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 namespace Spine.Unity
 {
-    public class SkeletonGraphic : MaskableGraphic
+    public class SkeletonGraphic : Graphic
     {
     }
 }

@@ -4,11 +4,11 @@ using UnityEngine;
 
 namespace PribeZa.UI
 {
-    public enum UIType { Normal, Fixed, PopUp, None }
+    public enum UIType { Normal, Fixed, PopUp }
 
-    public enum UIMode { DoNothing, HideOther, NeedBack, NoNeedBack }
+    public enum UIMode { DoNothing, HideOther, NeedBack }
 
-    public enum UICollider { None, Normal, WithBg }
+    public enum UICollider { None }
 
     public abstract class TTUIPage : IView
     {
@@ -16,7 +16,6 @@ namespace PribeZa.UI
 
         public UIType type;
         public UIMode mode;
-        public UICollider collider;
         public GameObject gameObject;
         public Transform transform;
         bool isActived;
@@ -33,7 +32,6 @@ namespace PribeZa.UI
         {
             this.type = type;
             mode = mod;
-            collider = col;
         }
 
         public virtual void Awake(GameObject go) { }

@@ -45,8 +45,8 @@ namespace PribeZa.UI
 
         static RectTransform CreateRect(string name, Transform parent)
         {
-            RectTransform rt = (RectTransform)new GameObject(name, typeof(RectTransform)).transform;
-            rt.SetParent(parent, false);
+            RectTransform rt = (RectTransform)new GameObject(name, true, true).transform;
+            rt.Attach(parent);
             rt.sizeDelta = new Vector2(720, 1280);
             return rt;
         }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI (Unity UI): Graphic, MaskableGraphic, Image, Text (nothing is drawn; values are kept)
+// Stand-in for UnityEngine.UI (Unity UI): Graphic, Image, Text (nothing is drawn; values are kept)
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -6,15 +6,9 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-        public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-    }
-
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
         public Sprite sprite;
         [SerializeField]
@@ -25,12 +19,12 @@ namespace UnityEngine.UI
         {
             if (sprite != null)
             {
-                rectTransform.sizeDelta = sprite.rect.size;
+                ((RectTransform)transform).sizeDelta = sprite.rect.size;
             }
         }
     }
 
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text = "";
     }

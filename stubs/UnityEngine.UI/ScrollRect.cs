@@ -5,16 +5,15 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    public class ScrollRect : UIBehaviour
     {
         public class ScrollRectEvent : UnityEvent<Vector2> { }
 
         public RectTransform content;
         public RectTransform viewport;
-        public bool horizontal = true;
         public bool vertical = true;
-        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
-        private Vector2 prevPosition;
+        public ScrollRectEvent onValueChanged { get; } = new ScrollRectEvent();
+        private Vector3 prevPosition;
 
         private Vector2 Hidden
         {
@@ -23,20 +22,8 @@ namespace UnityEngine.UI
 
         public Vector2 normalizedPosition
         {
-            get { return new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition); }
+            get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
             set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); }
-        }
-
-        public float horizontalNormalizedPosition
-        {
-            get { return GetNormalized(0); }
-            set { SetNormalized(value, 0); }
-        }
-
-        public float verticalNormalizedPosition
-        {
-            get { return GetNormalized(1); }
-            set { SetNormalized(value, 1); }
         }
 
         private float GetNormalized(int axis)
@@ -63,7 +50,7 @@ namespace UnityEngine.UI
         public virtual void OnDrag(PointerEventData eventData)
         {
             Vector2 h = Hidden, p = content.anchoredPosition;
-            if (horizontal && h.x > 0)
+            if (h.x > 0)
             {
                 p.x = Math.Clamp(p.x + eventData.delta.x, -h.x, 0);
             }
@@ -78,7 +65,7 @@ namespace UnityEngine.UI
         {
         }
 
-        protected virtual void LateUpdate()
+        void LateUpdate()
         {
             if (content.anchoredPosition != prevPosition)
             {

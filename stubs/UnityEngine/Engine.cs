@@ -14,7 +14,7 @@ namespace UnityEngine
         public static int Errors { get; internal set; }
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<(Object o, float t)> pending = new List<(Object, float)>();
+        internal static readonly List<Object> pending = new List<Object>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         internal static long frame;
         static bool eof;
@@ -51,9 +51,9 @@ namespace UnityEngine
             RunCoroutines(false);
             Each("LateUpdate");
             RunCoroutines(true);
-            for (int i = 0; i < pending.Count; i++)
+            while (pending.Count > 0)
             {
-                if (pending[i].t <= Time.time + 1e-4f) { var o = pending[i].o; pending.RemoveAt(i--); DestroyNow(o); }
+                var o = pending[0]; pending.RemoveAt(0); DestroyNow(o);
             }
             Input.End();
         }
@@ -160,24 +160,19 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime => deltaTime;
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
+    public sealed class WaitForEndOfFrame
     {
     }
 
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
@@ -187,13 +182,9 @@ namespace UnityEngine
         internal bool done, eof;
     }
 
-    public class AsyncOperation : YieldInstruction
+    public class ResourceRequest
     {
         public bool isDone => true;
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
         public Object asset { get; internal set; }
     }
 }

@@ -11,12 +11,10 @@ namespace UnityEngine
         internal readonly List<Component> comps = new List<Component>();
         internal bool scene, active = true;
         public string tag = "Untagged";
-        public int layer;
 
-        public GameObject(string name, params Type[] components) : this(name, true, false)
+        public GameObject(string name) : this(name, true, false)
         {
             transform.Attach(null);
-            foreach (var t in components) AddComponent(t);
         }
 
         internal GameObject(string name, bool scene, bool rect)
@@ -74,19 +72,9 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
-            if (type == typeof(RectTransform) && !(transform is RectTransform))
-            {
-                var old = transform;
-                var r = new RectTransform { go = this, p = old.p, lp = old.lp, lr = old.lr, ls = old.ls };
-                r.kids.AddRange(old.kids);
-                foreach (var k in r.kids) k.p = r;
-                if (old.p is object) old.p.kids[old.p.kids.IndexOf(old)] = r;
-                comps[comps.IndexOf(old)] = r; transform = r;
-                return r;
-            }
             foreach (RequireComponent a in type.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (var t in a.types) if (t != null && !typeof(Transform).IsAssignableFrom(t) && GetComponent(t) == null) AddComponent(t);
+                if (GetComponent(a.type) == null) AddComponent(a.type);
             }
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this; comps.Add(c);
@@ -103,48 +91,19 @@ namespace UnityEngine
         public Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
 
-        public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            var list = new List<T>();
-            Collect(list, includeInactive);
-            return list.ToArray();
-        }
-
-        void Collect<T>(List<T> list, bool all)
-        {
-            if (all || activeInHierarchy) list.AddRange(comps.OfType<T>());
-            foreach (var k in transform.kids) k.go.Collect(list, all);
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t is object; t = t.p)
-            {
-                if (t.go.activeInHierarchy && t.go.GetComponent<T>() is T x) return x;
-            }
-            return default;
-        }
-
         public static GameObject Find(string name)
         {
             if (name.Contains("/"))
             {
-                var parts = name.TrimStart('/').Split(new[] { '/' }, 2);
+                var parts = name.Split('/', 2);
                 foreach (var r in Engine.Roots)
                 {
-                    var t = r.name != parts[0] ? null : parts.Length == 1 ? r.transform : r.transform.Find(parts[1]);
+                    var t = r.name == parts[0] ? r.transform.Find(parts[1]) : null;
                     if (t is object && t.go.activeInHierarchy) return t.go;
                 }
                 return null;
             }
-            foreach (var r in Engine.Roots)
-            {
-                var g = Search(r, name);
-                if (g is object) return g;
-            }
-            return null;
+            return Engine.Roots.Select(r => Search(r, name)).FirstOrDefault(g => g is object);
         }
 
         static GameObject Search(GameObject g, string name)
@@ -170,11 +129,6 @@ namespace UnityEngine
         public override string name { get => go.name; set => go.name = value; }
         public string tag { get => go.tag; set => go.tag = value; }
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
-        public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
     }
 
     public class Behaviour : Component
@@ -211,16 +165,6 @@ namespace UnityEngine
             Engine.coroutines.Add(c);
             Engine.Advance(c);
             return c;
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null) routine.done = true;
-        }
-
-        public void StopCoroutine(IEnumerator routine)
-        {
-            foreach (var c in Engine.coroutines) if (!c.done && ReferenceEquals(c.owner, this) && c.stack.Last() == routine) c.done = true;
         }
 
         public void StopAllCoroutines()

@@ -13,7 +13,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        WindowsPlayer = 2, LinuxPlayer = 13, Android = 11
+        LinuxPlayer = 13, Android = 11
     }
 
     public static class Application
@@ -36,20 +36,18 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        internal readonly Type[] types;
-        public RequireComponent(Type type, Type type2 = null, Type type3 = null) { types = new[] { type, type2, type3 }; }
+        internal readonly Type type;
+        public RequireComponent(Type type) { this.type = type; }
     }
 
-    public class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject
     {
-        public AndroidJavaObject(string className, params object[] args) { }
         public T GetStatic<T>(string fieldName) => default;
         public void CallStatic(string methodName, params object[] args) { }
-        public void Dispose() { }
     }
 
     public class AndroidJavaClass : AndroidJavaObject
     {
-        public AndroidJavaClass(string className) : base(className) { }
+        public AndroidJavaClass(string className) { }
     }
 }

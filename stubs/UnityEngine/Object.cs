@@ -28,13 +28,9 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) => !ReferenceEquals(o, null) && !o.dead;
 
-        public static void Destroy(Object obj, float t = 0f)
+        public static void Destroy(Object obj)
         {
-            if (obj) Engine.pending.Add((obj, Time.time + t));
-        }
-
-        public static void DontDestroyOnLoad(Object target)
-        {
+            if (obj) Engine.pending.Add(obj);
         }
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, true);
@@ -63,7 +59,7 @@ namespace UnityEngine
         static GameObject CloneTree(GameObject src, Dictionary<object, object> map, bool scene)
         {
             var st = src.transform;
-            var g = new GameObject(src.name, scene, st is RectTransform) { tag = src.tag, layer = src.layer };
+            var g = new GameObject(src.name, scene, st is RectTransform) { tag = src.tag };
             g.active = src.active;
             var t = g.transform;
             t.lp = st.lp; t.lr = st.lr; t.ls = st.ls;
@@ -94,7 +90,7 @@ namespace UnityEngine
             }
         }
 
-        internal static bool Serialized(FieldInfo f)
+        static bool Serialized(FieldInfo f)
         {
             if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) return false;
             var t = f.FieldType;

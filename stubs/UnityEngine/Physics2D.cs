@@ -19,7 +19,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public Vector2 offset;
     }
 
     public class BoxCollider2D : Collider2D
@@ -29,7 +28,7 @@ namespace UnityEngine
         internal bool Contains(Vector2 p)
         {
             var s = transform.lossyScale;
-            var c = (Vector2)transform.position + new Vector2(offset.x * s.x, offset.y * s.y);
+            var c = transform.position;
             return Math.Abs(p.x - c.x) <= Math.Abs(size.x * s.x) / 2 && Math.Abs(p.y - c.y) <= Math.Abs(size.y * s.y) / 2;
         }
     }
@@ -38,7 +37,6 @@ namespace UnityEngine
     {
         static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
         public int value;
-        public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
 
         public static int NameToLayer(string name)

@@ -9,7 +9,7 @@ namespace UnityEngine
     public static class PlayerPrefs
     {
         static string path;
-        internal static Dictionary<string, object> data;
+        internal static Dictionary<string, int> data;
 
         public static string FilePath
         {
@@ -17,19 +17,15 @@ namespace UnityEngine
             set { path = value; data = null; }
         }
 
-        static Dictionary<string, object> Data => data ??= File.Exists(FilePath)
-            ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath)) : new Dictionary<string, object>();
+        static Dictionary<string, int> Data => data ??= File.Exists(FilePath)
+            ? JsonConvert.DeserializeObject<Dictionary<string, int>>(File.ReadAllText(FilePath)) : new Dictionary<string, int>();
 
-        public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out var v) && v is long l ? (int)l : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Data.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static void SetInt(string key, int value) => Put(key, (long)value);
-        public static void DeleteAll() { Data.Clear(); Save(); }
-        public static void Save() => File.WriteAllText(FilePath, JsonConvert.SerializeObject(Data, Formatting.Indented));
+        public static int GetInt(string key, int defaultValue = 0) => Data.TryGetValue(key, out var v) ? v : defaultValue;
 
-        static void Put(string key, object value)
+        public static void SetInt(string key, int value)
         {
             Data[key] = value;
-            Save();
+            File.WriteAllText(FilePath, JsonConvert.SerializeObject(Data, Formatting.Indented));
         }
     }
 }

@@ -44,7 +44,7 @@ namespace UnityEngine
 
     public enum SpriteMaskInteraction
     {
-        None, VisibleInsideMask, VisibleOutsideMask
+        None, VisibleInsideMask
     }
 
     public class SpriteRenderer : Renderer
@@ -86,14 +86,13 @@ namespace UnityEngine
 
     public class Animation : Behaviour
     {
-        public float length = 1f;
         float end = -1;
 
         public bool isPlaying => Time.time < end;
 
         public bool Play()
         {
-            end = Time.time + length;
+            end = Time.time + 1;
             return true;
         }
 
@@ -102,11 +101,9 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public float duration = 1f;
         float end = -1;
 
         public bool isPlaying => Time.time < end;
-        public void Play() => end = Time.time + duration;
-        public void Stop() => end = -1;
+        public void Play() => end = Time.time + 1;
     }
 }

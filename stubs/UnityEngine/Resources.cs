@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine (the Unity engine): Resources (prefab/view files, text assets, blank sprites), TextAsset, the prefab text loader
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
@@ -18,32 +17,20 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static ResourceRequest LoadAsync<T>(string path) where T : Object => new ResourceRequest { asset = Load<T>(path) };
 
-        public static Object Load(string path, Type type)
+        static Object Load(string path, Type type)
         {
-            if (type == typeof(Sprite)) return Get("s:" + path, () => new Sprite { name = Path.GetFileName(path) });
-            string f = Path.Combine(Root, path);
-            if (File.Exists(f + ".prefab") && (type.IsAssignableFrom(typeof(GameObject)) || typeof(Component).IsAssignableFrom(type)))
-            {
-                var g = (GameObject)Get(path, () => Prefab.Load(Path.GetFileName(path), File.ReadAllLines(f + ".prefab")));
-                return typeof(Component).IsAssignableFrom(type) ? g.GetComponent(type) : g;
-            }
-            foreach (var ext in new[] { ".json", ".txt" })
-            {
-                if (File.Exists(f + ext) && type.IsAssignableFrom(typeof(TextAsset)))
-                {
-                    return Get("t:" + path, () => new TextAsset(File.ReadAllText(f + ext)) { name = Path.GetFileName(path) });
-                }
-            }
-            return null;
+            string f = Path.Combine(Root, path) + (type == typeof(GameObject) ? ".prefab" : ".json");
+            if (type == typeof(Sprite)) return Get(type.Name + path, () => new Sprite { name = Path.GetFileName(path) });
+            if (!File.Exists(f)) return null;
+            if (type == typeof(GameObject)) return Get(type.Name + path, () => Prefab.Load(Path.GetFileName(path), File.ReadAllLines(f)));
+            return Get(type.Name + path, () => new TextAsset(File.ReadAllText(f)) { name = Path.GetFileName(path) });
         }
 
         public static T[] LoadAll<T>(string path) where T : Object
         {
             string dir = Path.Combine(Root, path);
-            if (!Directory.Exists(dir)) return new T[0];
-            return Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(x => x, StringComparer.Ordinal)
-                .Select(x => Path.GetRelativePath(Root, x)).Select(x => Path.ChangeExtension(x, null).Replace('\\', '/'))
-                .Distinct().Select(x => Load(x, typeof(T)) as T).Where(x => x != null).ToArray();
+            return !Directory.Exists(dir) ? new T[0] : Directory.GetFiles(dir, "*.prefab", SearchOption.AllDirectories).OrderBy(x => x, StringComparer.Ordinal)
+                .Select(x => Load<T>(Path.ChangeExtension(Path.GetRelativePath(Root, x), null))).ToArray();
         }
 
         static Object Get(string key, Func<Object> make)
@@ -61,61 +48,47 @@ namespace UnityEngine
 
     static class Prefab
     {
-        static Dictionary<string, Type> types, full;
+        static Dictionary<string, Type> types;
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
         internal static GameObject Load(string name, string[] lines)
         {
             var stack = new List<GameObject>();
             var sets = new List<Action>();
-            foreach (var raw in lines)
+            foreach (var line in lines)
             {
-                var line = raw.TrimEnd();
                 if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) continue;
                 int depth = (line.Length - line.TrimStart(' ').Length) / 2;
-                var parts = line.Trim().Split(" | ").Select(x => x.Trim()).ToArray();
-                var inst = parts.Skip(1).FirstOrDefault(x => x.StartsWith("@"));
-                GameObject g;
-                if (inst != null)
-                {
-                    var src = Resources.Load<GameObject>(inst.Substring(1)) ?? throw new Exception("no prefab " + inst + " in " + name);
-                    g = (GameObject)Object.Clone(src, null, false);
-                    g.name = parts[0];
-                }
-                else g = new GameObject(parts[0], false, true);
-                if (stack.Count == 0) g.name = name;
-                else g.transform.Attach(stack[depth - 1].transform);
+                var parts = line.Trim().Split(" | ");
+                var inst = parts.FirstOrDefault(x => x.StartsWith("@"));
+                var g = inst == null ? new GameObject(parts[0], false, true) : (GameObject)Object.Clone(Resources.Load<GameObject>(inst.Substring(1)), null, false);
+                g.name = stack.Count == 0 ? name : parts[0];
+                if (depth > 0) g.transform.Attach(stack[depth - 1].transform);
                 stack.RemoveRange(depth, stack.Count - depth);
                 stack.Add(g);
-                foreach (var part in parts.Skip(1)) Apply(g, part, inst != null, stack[0], sets);
+                foreach (var part in parts.Skip(1)) Apply(g, part, stack[0], sets);
             }
             foreach (var s in sets) s();
             return stack[0];
         }
 
-        static void Apply(GameObject g, string part, bool inst, GameObject root, List<Action> sets)
+        static void Apply(GameObject g, string part, GameObject root, List<Action> sets)
         {
-            var t = g.transform;
-            var rt = t as RectTransform;
+            var rt = (RectTransform)g.transform;
             int eq = part.IndexOf('='), br = part.IndexOf('(');
-            string key = eq > 0 && (br < 0 || eq < br) ? part.Substring(0, eq) : null, val = key == null ? null : part.Substring(eq + 1);
-            switch (key ?? part)
+            string val = part.Substring(eq + 1);
+            switch (br < 0 && eq > 0 ? part.Substring(0, eq) : part)
             {
                 case "inactive": g.active = false; return;
-                case "pos": t.lp = (Vector3)Parse(val, typeof(Vector3), root); return;
-                case "scale": t.ls = (Vector3)Parse(val, typeof(Vector3), root); return;
+                case "pos": rt.lp = (Vector3)Parse(val, typeof(Vector3), root); return;
                 case "size": rt.sizeDelta = (Vector2)Parse(val, typeof(Vector2), root); return;
                 case "pivot": rt.pivot = (Vector2)Parse(val, typeof(Vector2), root); return;
-                case "anchored": rt.anchoredPosition = (Vector2)Parse(val, typeof(Vector2), root); return;
             }
             if (part.StartsWith("@")) return;
-            string tn = (br < 0 ? part : part.Substring(0, br)).Trim();
-            var type = FindType(tn);
-            var c = (inst ? g.GetComponent(type) : null) ?? g.AddComponent(type);
+            var c = g.AddComponent(FindType(br < 0 ? part : part.Substring(0, br)));
             if (br < 0) return;
-            foreach (var arg in part.Substring(br + 1, part.LastIndexOf(')') - br - 1).Split(';'))
+            foreach (var arg in part.Substring(br + 1, part.Length - br - 2).Split(';'))
             {
-                if (arg.Trim().Length == 0) continue;
                 int e = arg.IndexOf('=');
                 string m = arg.Substring(0, e).Trim(), v = arg.Substring(e + 1);
                 sets.Add(() => Set(c, m, v, root));
@@ -124,90 +97,36 @@ namespace UnityEngine
 
         static Type FindType(string name)
         {
-            if (types == null)
-            {
-                types = new Dictionary<string, Type>();
-                full = new Dictionary<string, Type>();
-                foreach (var a in AppDomain.CurrentDomain.GetAssemblies())
-                {
-                    Type[] all;
-                    try { all = a.GetTypes(); } catch (ReflectionTypeLoadException e) { all = e.Types.Where(x => x != null).ToArray(); }
-                    foreach (var t in all.Where(x => typeof(Component).IsAssignableFrom(x) && !x.IsAbstract))
-                    {
-                        full[t.FullName] = t;
-                        types[t.Name] = types.ContainsKey(t.Name) ? null : t;
-                    }
-                }
-            }
-            return full.TryGetValue(name, out var r) || types.TryGetValue(name, out r) && r != null ? r : throw new Exception("unknown or ambiguous component type " + name + " (use the full name)");
+            types ??= typeof(Prefab).Assembly.GetTypes().Where(x => typeof(Component).IsAssignableFrom(x) && !x.IsAbstract).ToDictionary(x => x.Name);
+            return types[name];
         }
 
         static void Set(Component c, string m, string v, GameObject root)
         {
-            for (var t = c.GetType(); t != null; t = t.BaseType)
+            for (var t = c.GetType(); ; t = t.BaseType)
             {
                 var f = t.GetField(m, All);
-                if (f != null && Object.Serialized(f)) { f.SetValue(c, Parse(v, f.FieldType, root)); return; }
-                var p = t.GetProperty(m, All);
-                if (p != null && p.CanWrite) { p.SetValue(c, Parse(v, p.PropertyType, root)); return; }
+                if (f != null) { f.SetValue(c, Parse(v, f.FieldType, root)); return; }
             }
-            throw new Exception(c.GetType().Name + " has no serialized field or settable property " + m);
         }
 
         static object Parse(string v, Type t, GameObject root)
         {
             v = v.Trim();
             if (t == typeof(string)) return v;
-            bool list = t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
-            if (t.IsArray || list)
+            if (t.IsArray)
             {
-                var et = list ? t.GetGenericArguments()[0] : t.GetElementType();
-                var items = Split(v.Substring(1, v.Length - 2)).Select(x => Parse(x, et, root)).ToArray();
-                var a = Array.CreateInstance(et, items.Length);
-                for (int i = 0; i < items.Length; i++) a.SetValue(items[i], i);
-                return list ? Activator.CreateInstance(t, a) : a;
+                var items = v.Substring(1, v.Length - 2).Split(',');
+                var a = Array.CreateInstance(t.GetElementType(), items.Length);
+                for (int i = 0; i < items.Length; i++) a.SetValue(Parse(items[i], t.GetElementType(), root), i);
+                return a;
             }
-            if (t.IsEnum) return Enum.Parse(t, v, true);
             if (t == typeof(bool)) return bool.Parse(v);
             if (t.IsPrimitive) return Convert.ChangeType(v, t, CultureInfo.InvariantCulture);
-            if (t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Color))
-            {
-                var f = Split(v.Trim('(', ')')).Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
-                if (t == typeof(Vector2)) return new Vector2(f[0], f[1]);
-                if (t == typeof(Vector3)) return new Vector3(f[0], f[1], f.Length > 2 ? f[2] : 0);
-                return new Color(f[0], f[1], f[2], f.Length > 3 ? f[3] : 1);
-            }
-            if (typeof(Object).IsAssignableFrom(t))
-            {
-                if (v == "" || v == "null") return null;
-                if (v.StartsWith("res:")) return Resources.Load(v.Substring(4), t) ?? throw new Exception("no resource " + v);
-                if (v.StartsWith("@"))
-                {
-                    var tr = v.Length == 1 ? root.transform : root.transform.Find(v.Substring(1));
-                    var o = tr == null ? null : t == typeof(GameObject) ? tr.go : (Object)tr.go.GetComponent(t);
-                    return o ?? throw new Exception("no " + t.Name + " at " + v + " in " + root.name);
-                }
-                if (t == typeof(Sprite)) return Resources.Load<Sprite>(v);
-            }
-            throw new Exception("cannot read " + t.Name + " from '" + v + "'");
-        }
-
-        static List<string> Split(string s)
-        {
-            var r = new List<string>();
-            int depth = 0, start = 0;
-            for (int i = 0; i <= s.Length; i++)
-            {
-                if (i == s.Length || s[i] == ',' && depth == 0)
-                {
-                    var x = s.Substring(start, i - start).Trim();
-                    if (x.Length > 0 || i < s.Length) r.Add(x);
-                    start = i + 1;
-                }
-                else if (s[i] == '(' || s[i] == '[') depth++;
-                else if (s[i] == ')' || s[i] == ']') depth--;
-            }
-            return r;
+            if (t == typeof(Sprite)) return Resources.Load<Sprite>(v);
+            if (v.StartsWith("@")) return root.transform.Find(v.Substring(1)).go.GetComponent(t);
+            var f = v.Split(',').Select(x => float.Parse(x, CultureInfo.InvariantCulture)).ToArray();
+            return t == typeof(Vector2) ? new Vector2(f[0], f[1]) : (object)new Vector3(f[0], f[1], f.Length > 2 ? f[2] : 0);
         }
     }
 }

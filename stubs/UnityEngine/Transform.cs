@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine (the Unity engine): Transform and RectTransform (hierarchy, local/world space, Find by path, siblings), RectTransformUtility
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -100,21 +99,11 @@ namespace UnityEngine
             p = null;
         }
 
-        public void SetSiblingIndex(int index)
+        public void SetAsLastSibling()
         {
-            if (p is null)
-            {
-                if (!Engine.Roots.Remove(go)) return;
-                Engine.Roots.Insert(Math.Clamp(index, 0, Engine.Roots.Count), go);
-            }
-            else
-            {
-                p.kids.Remove(this);
-                p.kids.Insert(Math.Clamp(index, 0, p.kids.Count), this);
-            }
+            if (p is object) { p.kids.Remove(this); p.kids.Add(this); }
+            else if (Engine.Roots.Remove(go)) Engine.Roots.Add(go);
         }
-
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
     }
 
     public sealed class RectTransform : Transform
