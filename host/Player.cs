@@ -161,8 +161,10 @@ namespace FruitGarden.Host
                         if (button != null)
                         {
                             List<Transform> texts = Walk(t).Where(c => Visible(c) && said.Add(c)).ToList();
+                            List<string> images = Walk(t).Skip(1).Where(c => c.gameObject.activeInHierarchy && c.GetComponent<Image>() != null && c.GetComponent<Image>().sprite != null)
+                                .Select(c => c.GetComponent<Image>().sprite.name).ToList();
                             output.WriteLine("  button " + PathOf(t) + (texts.Count > 0 ? ": " : "") + string.Join(" | ", texts.Select(c => TextOf(c)))
-                                + (button.interactable ? "" : " (disabled)"));
+                                + (images.Count > 0 ? " [" + string.Join(" ", images) + "]" : "") + (button.interactable ? "" : " (disabled)"));
                         }
                         else if (Visible(t) && said.Add(t))
                         {

@@ -39,11 +39,10 @@ namespace FruitGarden.Tests
             using Game game = Launch(InitScript.FIRST_LAUNCH, 1, InitScript.CURRENT_LEVEL, 50);
             string screen = game.Run("wait 2", "click " + UI + "HomePage/Button-play", "wait 1", "show");
             Assert.Contains("page LevelPage", screen);
-            foreach (string g in new[] { "Group1/Level: 1-48", "Group2/Level: 49-96", "Group3/Level: 97-144", "Group4/Level: 145-192" })
+            foreach (string g in new[] { "Group1/Level: 1-48\n", "Group2/Level: 49-96\n", "Group3/Level: 97-144 [group_lock]", "Group4/Level: 145-192 [group_lock]" })
             {
                 Assert.Contains(Groups + g, screen);
             }
-            Assert.Equal(new[] { false, false, true, true }, Enumerable.Range(1, 4).Select(i => Obj(Groups + "Group" + i + "/Level/lock").activeSelf));
             screen = game.Run("click " + Groups + "Group3/Level", "wait 1", "show");
             Assert.Contains("page LevelPage", screen);
             screen = game.Run("click " + Groups + "Group2/Level", "wait 1", "show");
@@ -60,14 +59,12 @@ namespace FruitGarden.Tests
             using Game game = Launch(InitScript.FIRST_LAUNCH, 1, InitScript.CURRENT_LEVEL, 3, InitScript.COINS, 77, InitScript.STAR_COUNT + 1, 2, InitScript.STAR_COUNT + 2, 3);
             string screen = game.Run("wait 2", "click " + UI + "HomePage/Button-play", "wait 1", "click " + Groups + "Group1/Level", "wait 1", "show");
             Assert.Equal(48, Regex.Matches(screen, "/LevelPage\\d/level_\\d+: \\d+").Count);
+            Assert.Contains(Levels + "LevelPage1/level_1: 1 [star star]\n", screen);
+            Assert.Contains(Levels + "LevelPage1/level_2: 2 [star star star]\n", screen);
             Assert.Contains(Levels + "LevelPage1/level_3: 3\n", screen);
-            Assert.Contains(Levels + "LevelPage1/level_4: 4 (disabled)", screen);
-            Assert.Contains(Levels + "LevelPage3/level_16: 48 (disabled)", screen);
+            Assert.Contains(Levels + "LevelPage1/level_4: 4 [level_lock] (disabled)", screen);
+            Assert.Contains(Levels + "LevelPage3/level_16: 48 [level_lock] (disabled)", screen);
             Assert.Contains(UI + "GameLevelPage/Button-coins: 77", screen);
-            Func<int, int> stars = n => Enumerable.Range(1, 3).Count(s => Obj(Levels + "LevelPage1/level_" + n + "/Stars/star" + s + "/show").activeInHierarchy);
-            Assert.Equal(new[] { 2, 3, 0, 0 }, new[] { stars(1), stars(2), stars(3), stars(4) });
-            Assert.True(Obj(Levels + "LevelPage1/level_4/lock").activeSelf);
-            Assert.False(Obj(Levels + "LevelPage1/level_3/lock").activeSelf);
             screen = game.Run("click " + Levels + "LevelPage1/level_4", "wait 1", "show");
             Assert.StartsWith("page GameLevelPage", screen);
             RectTransform content = (RectTransform)Obj(Levels.TrimEnd('/')).transform;

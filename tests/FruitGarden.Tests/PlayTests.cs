@@ -305,7 +305,7 @@ namespace FruitGarden.Tests
                     string levels = "GameLevelPage/LevelRoot/Scroll View/Viewport/Content/LevelPage1/level_";
                     Assert.StartsWith("page GameLevelPage", screen);
                     Assert.Contains(levels + "3: 3\n", screen);
-                    Assert.Contains(levels + "4: 4 (disabled)", screen);
+                    Assert.Contains(levels + "4: 4 [level_lock] (disabled)", screen);
                     Assert.Equal(stars, Stars(levels + "2/Stars/star"));
                     game.Run("click " + UI + levels + "2", "wait 1");
                 }

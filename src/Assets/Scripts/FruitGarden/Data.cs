@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 
@@ -34,39 +35,17 @@ namespace FruitGarden
 
         public static Dictionary<int, ItemData> ItemDatas
         {
-            get
-            {
-                if (m_ItemDatas == null)
-                {
-                    m_ItemDatas = new Dictionary<int, ItemData>();
-                    foreach (ItemData item in JsonConvert.DeserializeObject<List<ItemData>>(Text))
-                    {
-                        m_ItemDatas.Add(item.id, item);
-                    }
-                }
-                return m_ItemDatas;
-            }
+            get { return m_ItemDatas ?? (m_ItemDatas = Load<ItemData>(item => item.id)); }
         }
 
         public static Dictionary<int, ItemInfo> ItemInfos
         {
-            get
-            {
-                if (m_ItemInfos == null)
-                {
-                    m_ItemInfos = new Dictionary<int, ItemInfo>();
-                    foreach (ItemInfo item in JsonConvert.DeserializeObject<List<ItemInfo>>(Text))
-                    {
-                        m_ItemInfos.Add(item.id, item);
-                    }
-                }
-                return m_ItemInfos;
-            }
+            get { return m_ItemInfos ?? (m_ItemInfos = Load<ItemInfo>(item => item.id)); }
         }
 
-        private static string Text
+        private static Dictionary<int, T> Load<T>(System.Func<T, int> id)
         {
-            get { return Resources.Load<TextAsset>("Data/items").text; }
+            return JsonConvert.DeserializeObject<List<T>>(Resources.Load<TextAsset>("Data/items").text).ToDictionary(id);
         }
     }
 }
