@@ -39,5 +39,30 @@ namespace FruitGarden.Tests
             Assert.Equal(AppConst.Prop1Count, PlayerPrefs.GetInt(PropType.HAMMER + "count", -1));
             Assert.Equal(0, second.Errors);
         }
+
+        [Fact]
+        public void LevelCompleteKeepsTheBestStarsAndScoreAndNeverLowersProgress()
+        {
+            using Game game = new Game();
+            game.Run("wait 1");
+            InitScript.LevelComplete(new LevelCompleteData(1, 2, 900));
+            InitScript.LevelComplete(new LevelCompleteData(1, 1, 400));
+            Assert.Equal(new[] { 2, 900, 2 }, new[] { InitScript.GetStarCount(1), InitScript.GetScore(1), InitScript.GetCurrentLevel() });
+            InitScript.LevelComplete(new LevelCompleteData(1, 3, 1000));
+            Assert.Equal(new[] { 3, 1000, 2 }, new[] { InitScript.GetStarCount(1), InitScript.GetScore(1), InitScript.GetCurrentLevel() });
+            InitScript.LevelComplete(new LevelCompleteData(InitScript.MaxLevel + 1, 3, 1000));
+            Assert.Equal(-1, InitScript.GetStarCount(InitScript.MaxLevel + 1));
+        }
+
+        [Fact]
+        public void StartingALevelPastTheLastFileOpensNothing()
+        {
+            using Game game = new Game();
+            game.Run("wait 1");
+            Assert.NotNull(Resources.Load("Levels/" + InitScript.MaxLevel));
+            AppFacade.Instance.SendMessageCommand("StartGame", InitScript.MaxLevel + 1);
+            Assert.StartsWith("page HomePage", game.Run("wait 1", "show"));
+            Assert.Equal(0, game.Errors);
+        }
     }
 }
