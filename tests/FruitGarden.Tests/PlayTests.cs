@@ -237,6 +237,32 @@ namespace FruitGarden.Tests
         }
 
         [Fact]
+        public void CascadesPopComboWordsAndScorePassesStarsOnTheBar()
+        {
+            using Game game = Play(2);
+            Paint(Base);
+            // row, col, colour: the swap lines 1 up in column 3, its fall lines 2 up in row 6, that fall lines 1 up in column 2
+            int[] stairs = { 5, 3, 1, 6, 3, 1, 7, 4, 1, 3, 3, 2, 6, 2, 2, 6, 4, 2, 4, 2, 1, 5, 2, 1, 7, 2, 1 };
+            for (int i = 0; i < stairs.Length; i += 3)
+            {
+                Put(stairs[i], stairs[i + 1], 0, stairs[i + 2]);
+            }
+            LM.data.star1 = 1;
+            var bar = GameObject.Find(UI + "GamePlayPage/ScoreBoard/SliderBar/slider/FillArea").GetComponent<UnityEngine.UI.Image>();
+            string stars = "GamePlayPage/ScoreBoard/SliderBar/Stars/star";
+            Assert.Equal(0, Stars(stars) + bar.fillAmount);
+            int combo = 0;
+            game.Run(Tap(7, 3), Tap(7, 4));
+            Until(game, () => (combo = Math.Max(combo, LM.gameData.matchCombo)) < 0 || LM.GameState == GameState.PLAYING);
+            Assert.True(combo >= 3);
+            Assert.NotNull(TTUIRoot.Instance.wordRoot.Find("combo_word1(Clone)"));
+            game.Run("wait 1.5");
+            Assert.True(bar.fillAmount > 0);
+            Assert.Equal(1, Stars(stars));
+            Assert.Equal(0, game.Errors);
+        }
+
+        [Fact]
         public void IdleShowsAWobblingMoveAndANoMoveBoardIsReshuffled()
         {
             using Game game = Play(2);
