@@ -12,7 +12,6 @@ namespace FruitGarden
     /// </summary>
     public interface IStrengthenableElement
     {
-        bool IsStrengthen { get; set; }
     }
 
     /// <summary>

@@ -16,10 +16,7 @@ namespace FruitGarden
     public class SquareEvent : UnityEvent<Square, int, CrashType>
     {
     }
-}
 
-namespace FruitGarden
-{
     /// <summary>
     /// 棋盘格子：底层、中层、覆盖层物件和四边的栏杆
     /// </summary>
