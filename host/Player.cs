@@ -97,7 +97,7 @@ namespace FruitGarden.Host
             }
             foreach (IPointerClickHandler handler in go.GetComponents<IPointerClickHandler>())
             {
-                handler.OnPointerClick(new PointerEventData(EventSystem.current) { position = go.transform.position });
+                handler.OnPointerClick(new PointerEventData(null));
             }
             Engine.Step();
         }
@@ -108,12 +108,12 @@ namespace FruitGarden.Host
             foreach (Transform t in All())
             {
                 ScrollRect s = t.GetComponent<ScrollRect>();
-                if (s != null && s.enabled && t.gameObject.activeInHierarchy && Contains((RectTransform)t, from))
+                if (s != null && t.gameObject.activeInHierarchy && Contains((RectTransform)t, from))
                 {
                     scroll = s;
                 }
             }
-            PointerEventData e = new PointerEventData(EventSystem.current) { position = from, pressPosition = from };
+            PointerEventData e = new PointerEventData(null);
             Input.SetMouse(from, true);
             Engine.Step();
             scroll?.OnBeginDrag(e);
@@ -123,7 +123,6 @@ namespace FruitGarden.Host
                 Vector3 p = from + (to - from) * (i / 5f);
                 Input.SetMouse(p, true);
                 e.delta = p - last;
-                e.position = p;
                 last = p;
                 scroll?.OnDrag(e);
                 Engine.Step();
@@ -144,51 +143,71 @@ namespace FruitGarden.Host
         private void Show()
         {
             TTUIRoot ui = TTUIRoot.Instance;
-            foreach (Transform root in new[] { ui.normalRoot, ui.fixedRoot, ui.popupRoot })
+            foreach (Transform root in new[] { ui.normalRoot, ui.popupRoot })
             {
                 for (int i = 0; i < root.childCount; i++)
                 {
                     Transform page = root.GetChild(i);
-                    if (!page.gameObject.activeInHierarchy)
+                    if (page.gameObject.activeInHierarchy)
                     {
-                        continue;
-                    }
-                    output.WriteLine("page " + page.name);
-                    HashSet<Transform> said = new HashSet<Transform>();
-                    foreach (Transform t in Walk(page).Where(t => t.gameObject.activeInHierarchy))
-                    {
-                        Button button = t.GetComponent<Button>();
-                        if (button != null)
-                        {
-                            List<Transform> texts = Walk(t).Where(c => Visible(c) && said.Add(c)).ToList();
-                            List<string> images = Walk(t).Skip(1).Where(c => c.gameObject.activeInHierarchy && c.GetComponent<Image>() != null && c.GetComponent<Image>().sprite != null)
-                                .Select(c => c.GetComponent<Image>().sprite.name).ToList();
-                            output.WriteLine("  button " + PathOf(t) + (texts.Count > 0 ? ": " : "") + string.Join(" | ", texts.Select(c => TextOf(c)))
-                                + (images.Count > 0 ? " [" + string.Join(" ", images) + "]" : "") + (button.interactable ? "" : " (disabled)"));
-                        }
-                        else if (Visible(t) && said.Add(t))
-                        {
-                            output.WriteLine("  text " + PathOf(t).Substring(PathOf(page).Length + 1) + ": " + TextOf(t));
-                        }
+                        output.WriteLine("page " + page.name);
+                        ShowPage(page, "  ");
                     }
                 }
             }
+            ShowPage(ui.wordRoot, "");
             Transform uiRoot = ui.transform.root;
             foreach (Transform t in All().Where(t => t.root != uiRoot && t.gameObject.activeInHierarchy))
             {
-                SpriteRenderer r = t.GetComponent<SpriteRenderer>();
-                if (r != null && r.enabled && r.sprite != null)
+                SpriteRenderer renderer = t.GetComponent<SpriteRenderer>();
+                if (renderer != null && renderer.sprite != null)
                 {
-                    Vector3 p = Camera.main.WorldToScreenPoint(t.position);
-                    output.WriteLine("sprite " + r.sprite.name + " " + (int)Math.Round(p.x) + "," + (int)Math.Round(p.y));
+                    Vector3 screen = Camera.main.WorldToScreenPoint(t.position);
+                    float scale = t.localScale.x;
+                    output.WriteLine("sprite " + renderer.sprite.name + " " + (int)Math.Round(screen.x) + "," + (int)Math.Round(screen.y)
+                        + (Math.Abs(scale - 1) < 0.005f ? "" : " x" + scale.ToString("0.##", CultureInfo.InvariantCulture)));
                 }
             }
         }
 
+        /// <summary>
+        /// 页面里看得见的按钮、文字和图片；按钮里的文字和图片写在按钮那一行
+        /// </summary>
+        private void ShowPage(Transform page, string indent)
+        {
+            HashSet<Transform> said = new HashSet<Transform>();
+            foreach (Transform t in Walk(page).Where(t => t.gameObject.activeInHierarchy && !said.Contains(t)))
+            {
+                Button button = t.GetComponent<Button>();
+                if (button != null)
+                {
+                    List<Transform> inside = Walk(t).ToList();
+                    said.UnionWith(inside);
+                    List<string> texts = inside.Where(c => Visible(c) && c.GetComponent<Text>() != null).Select(TextOf).ToList();
+                    List<string> images = inside.Skip(1).Where(Visible).Where(c => c.GetComponent<Image>() != null)
+                        .Select(c => c.GetComponent<Image>().sprite.name).ToList();
+                    output.WriteLine(indent + "button " + PathOf(t) + (texts.Count > 0 ? ": " : "") + string.Join(" | ", texts)
+                        + (images.Count > 0 ? " [" + string.Join(" ", images) + "]" : "") + (button.interactable ? "" : " (disabled)"));
+                }
+                else if (Visible(t))
+                {
+                    string path = t == page ? page.name : PathOf(t).Substring(PathOf(page).Length + 1);
+                    Image image = t.GetComponent<Image>();
+                    output.WriteLine(indent + (image != null ? "image " + path + ": " + image.sprite.name : "text " + path + ": " + TextOf(t)));
+                }
+            }
+        }
+
+        /// <summary>
+        /// 玩家看得见的文字或图片：激活、有内容、不透明、没有缩到零
+        /// </summary>
         private static bool Visible(Transform t)
         {
             Text text = t.GetComponent<Text>();
-            return text != null && text.enabled && t.gameObject.activeInHierarchy && !string.IsNullOrEmpty(text.text);
+            Image image = t.GetComponent<Image>();
+            Graphic graphic = text != null ? text : image;
+            return graphic != null && t.gameObject.activeInHierarchy && graphic.color.a > 0 && t.lossyScale.x != 0 && t.lossyScale.y != 0
+                && (text != null ? !string.IsNullOrEmpty(text.text) : image.sprite != null && image.fillAmount > 0);
         }
 
         private static string TextOf(Transform t)

@@ -2893,9 +2893,9 @@ namespace FruitGarden
                                 ResetSelect();
                             }
                             else {
+                                OnSquareDeSelect(_selectSquare);
                                 _selectSquare = target;
                                 OnSquareSelect(target);
-                                OnSquareDeSelect(_selectSquare);
                             }
                         }
 

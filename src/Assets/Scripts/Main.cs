@@ -74,6 +74,8 @@ namespace LuaFramework
             TextAsset levelText = Resources.Load<TextAsset>("Levels/" + level);
             if (levelText == null)
             {
+                //没有这一关：回到主页
+                TTUIPage.ShowPage<HomePage>();
                 return;
             }
             LevelData data = JsonConvert.DeserializeObject<LevelData>(levelText.text);
