@@ -24,9 +24,12 @@ namespace FruitGarden
     {
         public const float SIZE = 0.512f;
 
-        private static readonly int[] dr = { -1, 1, 0, 0 };
-        private static readonly int[] dc = { 0, 0, -1, 1 };
-        private static readonly Vector3[] dirs = { Vector3.up, Vector3.down, Vector3.left, Vector3.right };
+        /// <summary>
+        /// 上、下、左、右四个方向的行列偏移和世界方向
+        /// </summary>
+        private static readonly int[] rowOffsets = { -1, 1, 0, 0 };
+        private static readonly int[] colOffsets = { 0, 0, -1, 1 };
+        private static readonly Vector3[] directionVectors = { Vector3.up, Vector3.down, Vector3.left, Vector3.right };
 
         public static SquareEvent OnSquareInterCrash = new SquareEvent();
         public static SquareEvent OnSquareExterCrash = new SquareEvent();
@@ -69,14 +72,29 @@ namespace FruitGarden
             transform.localPosition = startPos + new Vector3((col + 0.5f) * SIZE, -(row + 0.5f) * SIZE, 0);
         }
 
-        public Vector3 GetUpPos() { return transform.position + dirs[0] * SIZE; }
-        public Vector3 GetBottomPos() { return transform.position + dirs[1] * SIZE; }
-        public Vector3 GetLeftPos() { return transform.position + dirs[2] * SIZE; }
-        public Vector3 GetRightPos() { return transform.position + dirs[3] * SIZE; }
-
-        private Square Neighbor(int d)
+        public Vector3 GetUpPos()
         {
-            return LevelManager.Instance.GetSquare(row + dr[d], col + dc[d]);
+            return transform.position + Vector3.up * SIZE;
+        }
+
+        public Vector3 GetBottomPos()
+        {
+            return transform.position + Vector3.down * SIZE;
+        }
+
+        public Vector3 GetLeftPos()
+        {
+            return transform.position + Vector3.left * SIZE;
+        }
+
+        public Vector3 GetRightPos()
+        {
+            return transform.position + Vector3.right * SIZE;
+        }
+
+        private Square Neighbor(int direction)
+        {
+            return LevelManager.Instance.GetSquare(row + rowOffsets[direction], col + colOffsets[direction]);
         }
 
         /// <summary>
@@ -88,10 +106,10 @@ namespace FruitGarden
             item.square = this;
             if (item is OutItem)
             {
-                int d = ((OutItem)item).outData.direction;
-                old = OutItems[d];
-                OutItems[d] = (OutItem)item;
-                item.transform.position = transform.position + dirs[d] * (SIZE / 2);
+                int direction = ((OutItem)item).outData.direction;
+                old = OutItems[direction];
+                OutItems[direction] = (OutItem)item;
+                item.transform.position = transform.position + directionVectors[direction] * (SIZE / 2);
             }
             else
             {
@@ -118,11 +136,11 @@ namespace FruitGarden
             }
         }
 
-        private bool Crashed(Item item, bool crashed, CrashType type, SquareEvent e)
+        private bool Crashed(Item item, bool crashed, CrashType type, SquareEvent crashEvent)
         {
             if (crashed)
             {
-                e.Invoke(this, Data.ItemInfos[item.baseData.id].score, type);
+                crashEvent.Invoke(this, Data.ItemInfos[item.baseData.id].score, type);
             }
             return crashed;
         }
@@ -164,16 +182,19 @@ namespace FruitGarden
             return MiddleItem is MatchItem && !MiddleItem.destroying ? MiddleItem.color : -1;
         }
 
-        private List<Square> Line(int d, int color)
+        /// <summary>
+        /// 从本格朝两个方向(上下或左右)找同色的格子
+        /// </summary>
+        private List<Square> Line(int firstDirection, int color)
         {
             List<Square> line = new List<Square>();
-            for (int i = d; i <= d + 1; i++)
+            for (int direction = firstDirection; direction <= firstDirection + 1; direction++)
             {
-                Square s = Neighbor(i);
-                while (s != null && s.MatchColor() == color)
+                Square next = Neighbor(direction);
+                while (next != null && next.MatchColor() == color)
                 {
-                    line.Add(s);
-                    s = s.Neighbor(i);
+                    line.Add(next);
+                    next = next.Neighbor(direction);
                 }
             }
             return line;
@@ -191,22 +212,22 @@ namespace FruitGarden
                 return result;
             }
             result.Add(this);
-            List<Square> h = Line(2, color);
-            List<Square> v = Line(0, color);
-            bool one = separating != FindSeparating.NONE;
-            if (separating != FindSeparating.VERTICAL && (one || h.Count + 1 >= matchs))
+            List<Square> horizontal = Line((int)Direction.LEFT, color);
+            List<Square> vertical = Line((int)Direction.UP, color);
+            bool oneWay = separating != FindSeparating.NONE;
+            if (separating != FindSeparating.VERTICAL && (oneWay || horizontal.Count + 1 >= matchs))
             {
-                result.AddRange(h);
+                result.AddRange(horizontal);
             }
-            if (separating != FindSeparating.HORIZONTAL && (one || v.Count + 1 >= matchs))
+            if (separating != FindSeparating.HORIZONTAL && (oneWay || vertical.Count + 1 >= matchs))
             {
-                result.AddRange(v);
+                result.AddRange(vertical);
             }
             if (map != null && result.Count >= matchs)
             {
-                foreach (Square s in result)
+                foreach (Square square in result)
                 {
-                    map[s.row * 100 + s.col] = s;
+                    map[square.row * 100 + square.col] = square;
                 }
             }
             return result;
@@ -235,7 +256,15 @@ namespace FruitGarden
 
         private Direction DirectionTo(Square target)
         {
-            return target.row < row ? Direction.UP : target.row > row ? Direction.DOWN : target.col < col ? Direction.LEFT : Direction.RIGHT;
+            if (target.row < row)
+            {
+                return Direction.UP;
+            }
+            if (target.row > row)
+            {
+                return Direction.DOWN;
+            }
+            return target.col < col ? Direction.LEFT : Direction.RIGHT;
         }
 
         /// <summary>
@@ -258,10 +287,14 @@ namespace FruitGarden
             MiddleItem.ReSwitchTo(target, true);
         }
 
-        private bool Open(int d)
+        /// <summary>
+        /// 该方向的边上没有栏杆(本格这边和邻格对面那边都没有)
+        /// </summary>
+        private bool Open(int direction)
         {
-            Square n = Neighbor(d);
-            return OutItems[d] == null && (n == null || n.OutItems[d ^ 1] == null);
+            Square neighbor = Neighbor(direction);
+            int opposite = direction % 2 == 0 ? direction + 1 : direction - 1;
+            return OutItems[direction] == null && (neighbor == null || neighbor.OutItems[opposite] == null);
         }
 
         /// <summary>
@@ -269,12 +302,19 @@ namespace FruitGarden
         /// </summary>
         public bool CanBeCross(Direction direction)
         {
-            int d = (int)direction;
-            if (d < 4)
+            switch (direction)
             {
-                return Open(d);
+                case Direction.LEFT_UP:
+                    return Open((int)Direction.UP) || Open((int)Direction.LEFT);
+                case Direction.RIGHT_UP:
+                    return Open((int)Direction.UP) || Open((int)Direction.RIGHT);
+                case Direction.LEFT_DOWN:
+                    return Open((int)Direction.DOWN) || Open((int)Direction.LEFT);
+                case Direction.RIGHT_DOWN:
+                    return Open((int)Direction.DOWN) || Open((int)Direction.RIGHT);
+                default:
+                    return Open((int)direction);
             }
-            return Open(d < 6 ? 0 : 1) || Open(d % 2 == 0 ? 2 : 3);
         }
 
         public bool CanBeFalled()
@@ -356,15 +396,17 @@ namespace FruitGarden
                 {
                     continue;
                 }
-                Transform t = item.transform;
+                Transform itemTransform = item.transform;
                 Sequence seq = DOTween.Sequence();
                 item.tweening = true;
                 if (outDir >= 0)
                 {
-                    seq.Append(t.DOMove(from.transform.position + (outDir < 4 ? dirs[outDir] * SIZE : Vector3.zero), 0.15f));
-                    seq.AppendCallback(() => t.position = transform.position - (inDir >= 0 && inDir < 4 ? dirs[inDir] * SIZE : Vector3.zero));
+                    Vector3 outOffset = outDir < 4 ? directionVectors[outDir] * SIZE : Vector3.zero;
+                    Vector3 inOffset = inDir >= 0 && inDir < 4 ? directionVectors[inDir] * SIZE : Vector3.zero;
+                    seq.Append(itemTransform.DOMove(from.transform.position + outOffset, 0.15f));
+                    seq.AppendCallback(() => itemTransform.position = transform.position - inOffset);
                 }
-                seq.Append(t.DOMove(transform.position, 0.3f));
+                seq.Append(itemTransform.DOMove(transform.position, 0.3f));
                 seq.OnComplete(() =>
                 {
                     item.tweening = false;
@@ -375,7 +417,11 @@ namespace FruitGarden
 
         public int CompareTo(Square other)
         {
-            return row != other.row ? row.CompareTo(other.row) : col.CompareTo(other.col);
+            if (row != other.row)
+            {
+                return row.CompareTo(other.row);
+            }
+            return col.CompareTo(other.col);
         }
     }
 }
