@@ -31,47 +31,47 @@ namespace FruitGarden.Host
         /// </summary>
         public void Execute(string line)
         {
-            string[] a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (a.Length == 0)
+            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
             {
                 return;
             }
             try
             {
-                Run(a, line);
+                Run(words, line);
             }
-            catch (Exception x)
+            catch (Exception exception)
             {
-                Debug.LogException(x);
-                output.WriteLine("error: " + x.Message);
+                Debug.LogException(exception);
+                output.WriteLine("error: " + exception.Message);
             }
         }
 
-        private void Run(string[] a, string line)
+        private void Run(string[] words, string line)
         {
-            switch (a[0])
+            switch (words[0])
             {
-                case "wait" when Numbers(a, 1, out float[] n):
-                    Engine.Run(n[0]);
+                case "wait" when Numbers(words, 1, out float[] numbers):
+                    Engine.Run(numbers[0]);
                     break;
-                case "click" when a.Length > 1:
+                case "click" when words.Length > 1:
                     Click(line.Substring(line.IndexOf("click") + 5).Trim());
                     break;
-                case "tap" when Numbers(a, 2, out float[] n):
-                    Vector3 p = new Vector3(n[0], n[1], 0);
-                    Input.SetMouse(p, true);
+                case "tap" when Numbers(words, 2, out float[] numbers):
+                    Vector3 point = new Vector3(numbers[0], numbers[1], 0);
+                    Input.SetMouse(point, true);
                     Engine.Step();
-                    Input.SetMouse(p, false);
+                    Input.SetMouse(point, false);
                     Engine.Step();
                     break;
-                case "drag" when Numbers(a, 4, out float[] n):
-                    Drag(new Vector3(n[0], n[1], 0), new Vector3(n[2], n[3], 0));
+                case "drag" when Numbers(words, 4, out float[] numbers):
+                    Drag(new Vector3(numbers[0], numbers[1], 0), new Vector3(numbers[2], numbers[3], 0));
                     break;
-                case "key" when a.Length == 2 && Enum.TryParse(a[1], true, out KeyCode key):
+                case "key" when words.Length == 2 && Enum.TryParse(words[1], true, out KeyCode key):
                     Input.PressKey(key);
                     Engine.Step();
                     break;
-                case "show" when a.Length == 1:
+                case "show" when words.Length == 1:
                     Show();
                     break;
                 default:
@@ -80,16 +80,16 @@ namespace FruitGarden.Host
             }
         }
 
-        private static bool Numbers(string[] a, int count, out float[] n)
+        private static bool Numbers(string[] words, int count, out float[] numbers)
         {
-            n = a.Skip(1).Select(s => float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : float.NaN).ToArray();
-            return n.Length == count && !n.Any(float.IsNaN);
+            numbers = words.Skip(1).Select(word => float.TryParse(word, NumberStyles.Float, CultureInfo.InvariantCulture, out float number) ? number : float.NaN).ToArray();
+            return numbers.Length == count && !numbers.Any(float.IsNaN);
         }
 
         private void Click(string path)
         {
             List<GameObject> found = All().Where(t => PathOf(t) == path).Select(t => t.gameObject).ToList();
-            GameObject go = found.FirstOrDefault(g => g.activeInHierarchy);
+            GameObject go = found.FirstOrDefault(candidate => candidate.activeInHierarchy);
             if (go == null)
             {
                 output.WriteLine(found.Count > 0 ? "error: hidden " + path : "error: no object " + path);
@@ -97,7 +97,7 @@ namespace FruitGarden.Host
             }
             foreach (IPointerClickHandler handler in go.GetComponents<IPointerClickHandler>())
             {
-                handler.OnPointerClick(new PointerEventData(null));
+                handler.OnPointerClick(new PointerEventData());
             }
             Engine.Step();
         }
@@ -107,37 +107,37 @@ namespace FruitGarden.Host
             ScrollRect scroll = null;
             foreach (Transform t in All())
             {
-                ScrollRect s = t.GetComponent<ScrollRect>();
-                if (s != null && t.gameObject.activeInHierarchy && Contains((RectTransform)t, from))
+                ScrollRect candidate = t.GetComponent<ScrollRect>();
+                if (candidate != null && t.gameObject.activeInHierarchy && Contains((RectTransform)t, from))
                 {
-                    scroll = s;
+                    scroll = candidate;
                 }
             }
-            PointerEventData e = new PointerEventData(null);
+            PointerEventData eventData = new PointerEventData();
             Input.SetMouse(from, true);
             Engine.Step();
-            scroll?.OnBeginDrag(e);
+            scroll?.OnBeginDrag(eventData);
             Vector3 last = from;
             for (int i = 1; i <= 5; i++)
             {
-                Vector3 p = from + (to - from) * (i / 5f);
-                Input.SetMouse(p, true);
-                e.delta = p - last;
-                last = p;
-                scroll?.OnDrag(e);
+                Vector3 point = from + (to - from) * (i / 5f);
+                Input.SetMouse(point, true);
+                eventData.delta = point - last;
+                last = point;
+                scroll?.OnDrag(eventData);
                 Engine.Step();
             }
-            scroll?.OnEndDrag(e);
+            scroll?.OnEndDrag(eventData);
             Input.SetMouse(to, false);
             Engine.Step();
         }
 
-        private static bool Contains(RectTransform rt, Vector3 p)
+        private static bool Contains(RectTransform rectTransform, Vector3 point)
         {
-            Rect r = rt.rect;
-            Vector3 s = rt.lossyScale;
-            return Math.Abs(p.x - rt.position.x - r.center.x * s.x) <= r.width * Math.Abs(s.x) / 2
-                && Math.Abs(p.y - rt.position.y - r.center.y * s.y) <= r.height * Math.Abs(s.y) / 2;
+            Rect rect = rectTransform.rect;
+            Vector3 scale = rectTransform.lossyScale;
+            return Math.Abs(point.x - rectTransform.position.x - rect.center.x * scale.x) <= rect.width * Math.Abs(scale.x) / 2
+                && Math.Abs(point.y - rectTransform.position.y - rect.center.y * scale.y) <= rect.height * Math.Abs(scale.y) / 2;
         }
 
         private void Show()
@@ -183,9 +183,9 @@ namespace FruitGarden.Host
                 {
                     List<Transform> inside = Walk(t).ToList();
                     said.UnionWith(inside);
-                    List<string> texts = inside.Where(c => Visible(c) && c.GetComponent<Text>() != null).Select(TextOf).ToList();
-                    List<string> images = inside.Skip(1).Where(Visible).Where(c => c.GetComponent<Image>() != null)
-                        .Select(c => c.GetComponent<Image>().sprite.name).ToList();
+                    List<string> texts = inside.Where(child => Visible(child) && child.GetComponent<Text>() != null).Select(TextOf).ToList();
+                    List<string> images = inside.Skip(1).Where(Visible).Where(child => child.GetComponent<Image>() != null)
+                        .Select(child => child.GetComponent<Image>().sprite.name).ToList();
                     output.WriteLine(indent + "button " + PathOf(t) + (texts.Count > 0 ? ": " : "") + string.Join(" | ", texts)
                         + (images.Count > 0 ? " [" + string.Join(" ", images) + "]" : "") + (button.interactable ? "" : " (disabled)"));
                 }
@@ -217,7 +217,7 @@ namespace FruitGarden.Host
 
         private static IEnumerable<Transform> All()
         {
-            return Engine.Roots.ToList().SelectMany(g => Walk(g.transform));
+            return Engine.Roots.ToList().SelectMany(root => Walk(root.transform));
         }
 
         private static IEnumerable<Transform> Walk(Transform t)
@@ -225,9 +225,9 @@ namespace FruitGarden.Host
             yield return t;
             for (int i = 0; i < t.childCount; i++)
             {
-                foreach (Transform c in Walk(t.GetChild(i)))
+                foreach (Transform child in Walk(t.GetChild(i)))
                 {
-                    yield return c;
+                    yield return child;
                 }
             }
         }

@@ -5,10 +5,13 @@ namespace DG.Tweening.Core
 {
     public delegate T DOGetter<out T>();
 
-    public delegate void DOSetter<in T>(T pNewValue);
+    public delegate void DOSetter<in T>(T newValue);
 
     public class DOTweenComponent : MonoBehaviour
     {
-        void Update() { DOTween.Update(Time.deltaTime); }
+        void Update()
+        {
+            DOTween.Update(Time.deltaTime);
+        }
     }
 }

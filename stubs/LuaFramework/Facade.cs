@@ -5,14 +5,20 @@ using UnityEngine;
 public interface IMessage
 {
     string Name { get; }
-    object Body { get; set; }
+    object Body { get; }
 }
 
 public class Message : IMessage
 {
-    public Message(string name, object body = null) { Name = name; Body = body; }
+    public Message(string name, object body)
+    {
+        Name = name;
+        Body = body;
+    }
+
     public string Name { get; private set; }
-    public object Body { get; set; }
+
+    public object Body { get; private set; }
 }
 
 public interface IView
@@ -22,44 +28,71 @@ public interface IView
 
 public class Controller
 {
-    static Controller _instance;
-    static Controller() { Engine.Resetting += () => _instance = null; }
-    public static Controller Instance { get { return _instance ?? (_instance = new Controller()); } }
+    private static readonly Controller m_Instance = new Controller();
+    private readonly Dictionary<string, List<IView>> m_ViewCommands = new Dictionary<string, List<IView>>();
 
-    readonly Dictionary<string, List<IView>> m_viewCmdMap = new Dictionary<string, List<IView>>();
+    static Controller()
+    {
+        Engine.Resetting += () => m_Instance.m_ViewCommands.Clear();
+    }
+
+    public static Controller Instance
+    {
+        get { return m_Instance; }
+    }
 
     public void RegisterViewCommand(IView view, params string[] commandNames)
     {
-        foreach (string name in commandNames)
+        foreach (string commandName in commandNames)
         {
-            if (!m_viewCmdMap.TryGetValue(name, out var views)) m_viewCmdMap[name] = views = new List<IView>();
-            if (!views.Contains(view)) views.Add(view);
+            List<IView> views;
+            if (!m_ViewCommands.TryGetValue(commandName, out views))
+            {
+                views = new List<IView>();
+                m_ViewCommands[commandName] = views;
+            }
+            if (!views.Contains(view))
+            {
+                views.Add(view);
+            }
         }
     }
 
-    public void ExecuteCommand(IMessage note)
+    internal void ExecuteCommand(IMessage message)
     {
-        if (m_viewCmdMap.TryGetValue(note.Name, out var views))
-            foreach (IView view in views.ToArray()) view.OnMessage(note);
+        List<IView> views;
+        if (!m_ViewCommands.TryGetValue(message.Name, out views))
+        {
+            return;
+        }
+        foreach (IView view in views.ToArray())
+        {
+            view.OnMessage(message);
+        }
     }
 }
 
 public class Facade
 {
-    readonly Dictionary<string, Component> m_Managers = new Dictionary<string, Component>();
+    private readonly Dictionary<string, Component> m_Managers = new Dictionary<string, Component>();
 
     public T AddManager<T>(string typeName) where T : Component
     {
-        if (m_Managers.TryGetValue(typeName, out var c)) return (T)c;
-        T m = GameObject.Find("GameManager").AddComponent<T>();
-        m_Managers.Add(typeName, m);
-        return m;
+        Component manager;
+        if (m_Managers.TryGetValue(typeName, out manager))
+        {
+            return (T)manager;
+        }
+        T newManager = GameObject.Find("GameManager").AddComponent<T>();
+        m_Managers.Add(typeName, newManager);
+        return newManager;
     }
 
     public T GetManager<T>(string typeName) where T : class
     {
-        m_Managers.TryGetValue(typeName, out var c);
-        return c as T;
+        Component manager;
+        m_Managers.TryGetValue(typeName, out manager);
+        return manager as T;
     }
 
     public void SendMessageCommand(string message, object body = null)
@@ -70,7 +103,22 @@ public class Facade
 
 public class AppFacade : Facade
 {
-    static AppFacade _instance;
-    static AppFacade() { Engine.Resetting += () => _instance = null; }
-    public static AppFacade Instance { get { return _instance ?? (_instance = new AppFacade()); } }
+    private static AppFacade m_Instance;
+
+    static AppFacade()
+    {
+        Engine.Resetting += () => m_Instance = null;
+    }
+
+    public static AppFacade Instance
+    {
+        get
+        {
+            if (m_Instance == null)
+            {
+                m_Instance = new AppFacade();
+            }
+            return m_Instance;
+        }
+    }
 }

@@ -3,71 +3,88 @@ using System.Collections.Generic;
 using UnityEngine;
 using LuaFramework;
 
-public interface IManager { }
+public interface IManager
+{
+}
 
 public class Base : MonoBehaviour
 {
-    protected ObjectPoolManager ObjPoolManager { get { return AppFacade.Instance.GetManager<ObjectPoolManager>("ObjectPoolManager"); } }
+    protected ObjectPoolManager ObjPoolManager
+    {
+        get { return AppFacade.Instance.GetManager<ObjectPoolManager>("ObjectPoolManager"); }
+    }
 }
 
-public class Manager : Base, IManager { }
+public class Manager : Base, IManager
+{
+}
 
 namespace LuaFramework
 {
-    /// <summary>声音管理器：本机没有声卡，什么也不播放</summary>
+    /// <summary>
+    /// 声音管理器：本机没有声卡，什么也不播放
+    /// </summary>
     public class SoundManager : Manager
     {
-        public void Play(string name, Vector3 position = default, float volume = 1f, bool single = false) { }
-        public void PlayBacksound(string name, bool canPlay, bool loop = true) { }
+        public void Play(string name, Vector3 position = default, float volume = 1f, bool single = false)
+        {
+        }
+
+        public void PlayBacksound(string name, bool canPlay, bool loop = true)
+        {
+        }
     }
 
-    public class TimerEvent { }
+    public class TimerEvent
+    {
+    }
 
-    public class TimerManager : Manager { }
+    public class TimerManager : Manager
+    {
+    }
 
     public class GameObjectPool
     {
-        readonly string poolName;
-        readonly GameObject poolObjectPrefab;
-        readonly Transform poolRoot;
-        readonly Stack<GameObject> availableObjStack = new Stack<GameObject>();
+        private readonly string m_PoolName;
+        private readonly GameObject m_PoolObjectPrefab;
+        private readonly Transform m_PoolRoot;
+        private readonly Stack<GameObject> m_AvailableObjects = new Stack<GameObject>();
 
-        public GameObjectPool(string poolName, GameObject poolObjectPrefab, int initCount, Transform pool)
+        internal GameObjectPool(string poolName, GameObject poolObjectPrefab, Transform poolRoot)
         {
-            this.poolName = poolName;
-            this.poolObjectPrefab = poolObjectPrefab;
-            poolRoot = pool;
-            for (int i = 0; i < initCount; i++) ReturnObjectToPool(NewObjectInstance());
+            m_PoolName = poolName;
+            m_PoolObjectPrefab = poolObjectPrefab;
+            m_PoolRoot = poolRoot;
         }
 
-        GameObject NewObjectInstance()
+        private GameObject NewObjectInstance()
         {
-            GameObject go = Object.Instantiate(poolObjectPrefab);
-            go.name = poolName;
+            GameObject go = Object.Instantiate(m_PoolObjectPrefab);
+            go.name = m_PoolName;
             return go;
         }
 
-        public GameObject NextAvailableObject()
+        internal GameObject NextAvailableObject()
         {
-            GameObject go = availableObjStack.Count > 0 ? availableObjStack.Pop() : NewObjectInstance();
+            GameObject go = m_AvailableObjects.Count > 0 ? m_AvailableObjects.Pop() : NewObjectInstance();
             go.SetActive(true);
             return go;
         }
 
-        public void ReturnObjectToPool(GameObject go)
+        internal void ReturnObjectToPool(GameObject go)
         {
             go.SetActive(false);
-            go.transform.SetParent(poolRoot, false);
-            availableObjStack.Push(go);
+            go.transform.SetParent(m_PoolRoot, false);
+            m_AvailableObjects.Push(go);
         }
     }
 
     public class ObjectPoolManager : Manager
     {
-        readonly Dictionary<string, GameObjectPool> m_GameObjectPools = new Dictionary<string, GameObjectPool>();
-        Transform m_PoolRootObject;
+        private readonly Dictionary<string, GameObjectPool> m_GameObjectPools = new Dictionary<string, GameObjectPool>();
+        private Transform m_PoolRootObject;
 
-        Transform PoolRootObject
+        private Transform PoolRootObject
         {
             get
             {
@@ -82,8 +99,12 @@ namespace LuaFramework
 
         public GameObjectPool CreatePool(string poolName, int initSize, int maxSize, GameObject prefab)
         {
-            if (!m_GameObjectPools.TryGetValue(poolName, out var pool))
-                m_GameObjectPools.Add(poolName, pool = new GameObjectPool(poolName, prefab, initSize, PoolRootObject));
+            GameObjectPool pool;
+            if (!m_GameObjectPools.TryGetValue(poolName, out pool))
+            {
+                pool = new GameObjectPool(poolName, prefab, PoolRootObject);
+                m_GameObjectPools.Add(poolName, pool);
+            }
             return pool;
         }
 

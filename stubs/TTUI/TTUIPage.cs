@@ -4,11 +4,22 @@ using UnityEngine;
 
 namespace PribeZa.UI
 {
-    public enum UIType { Normal, Fixed, PopUp }
+    public enum UIType
+    {
+        Normal,
+        PopUp
+    }
 
-    public enum UIMode { DoNothing, HideOther, NeedBack }
+    public enum UIMode
+    {
+        DoNothing,
+        HideOther
+    }
 
-    public enum UICollider { None }
+    public enum UICollider
+    {
+        None
+    }
 
     public abstract class TTUIPage : IView
     {
@@ -18,51 +29,62 @@ namespace PribeZa.UI
         public UIMode mode;
         public GameObject gameObject;
         public Transform transform;
-        bool isActived;
+        private bool m_IsActived;
 
-        static readonly Dictionary<System.Type, TTUIPage> m_allPages = new Dictionary<System.Type, TTUIPage>();
-        static readonly List<TTUIPage> m_currentPageNodes = new List<TTUIPage>();
+        private static readonly Dictionary<System.Type, TTUIPage> m_AllPages = new Dictionary<System.Type, TTUIPage>();
+        //隐藏其他页面的普通页面，按打开顺序排列
+        private static readonly List<TTUIPage> m_CurrentPageNodes = new List<TTUIPage>();
 
         static TTUIPage()
         {
-            Engine.Resetting += () => { m_allPages.Clear(); m_currentPageNodes.Clear(); };
+            Engine.Resetting += () =>
+            {
+                m_AllPages.Clear();
+                m_CurrentPageNodes.Clear();
+            };
         }
 
-        public TTUIPage(UIType type, UIMode mod, UICollider col)
+        public TTUIPage(UIType type, UIMode mode, UICollider collider)
         {
             this.type = type;
-            mode = mod;
+            this.mode = mode;
         }
 
-        public virtual void Awake(GameObject go) { }
+        public virtual void Awake(GameObject go)
+        {
+        }
 
-        public virtual void Refresh() { }
+        public virtual void Refresh()
+        {
+        }
 
-        public virtual void OnMessage(IMessage message) { }
+        public virtual void OnMessage(IMessage message)
+        {
+        }
 
         public virtual void Active()
         {
             gameObject.SetActive(true);
-            isActived = true;
+            m_IsActived = true;
         }
 
         public virtual void Hide()
         {
             gameObject.SetActive(false);
-            isActived = false;
+            m_IsActived = false;
         }
 
-        public bool isActive()
+        private bool IsActive()
         {
-            return gameObject != null && gameObject.activeSelf || isActived;
+            return gameObject != null && gameObject.activeSelf || m_IsActived;
         }
 
-        void Show()
+        private void Show()
         {
             if (gameObject == null)
             {
                 TTUIRoot root = TTUIRoot.Instance;
-                Transform parent = type == UIType.Fixed ? root.fixedRoot : type == UIType.PopUp ? root.popupRoot : root.normalRoot;
+                Transform parent = type == UIType.PopUp ? root.popupRoot : root.normalRoot;
                 gameObject = Object.Instantiate(Resources.Load<GameObject>("UI/" + GetType().Name), parent);
                 gameObject.name = GetType().Name;
                 transform = gameObject.transform;
@@ -74,35 +96,60 @@ namespace PribeZa.UI
             PopNode(this);
         }
 
-        bool CheckIfNeedBack()
+        /// <summary>
+        /// 隐藏其他页面的普通页面放到栈顶，并隐藏栈里其他的页面
+        /// </summary>
+        private static void PopNode(TTUIPage page)
         {
-            return type == UIType.Normal && (mode == UIMode.HideOther || mode == UIMode.NeedBack);
-        }
-
-        static void PopNode(TTUIPage page)
-        {
-            if (!page.CheckIfNeedBack()) return;
-            m_currentPageNodes.Remove(page);
-            m_currentPageNodes.Add(page);
-            if (page.mode != UIMode.HideOther) return;
-            for (int i = m_currentPageNodes.Count - 2; i >= 0; i--)
-                if (m_currentPageNodes[i].isActive()) m_currentPageNodes[i].Hide();
+            if (page.type != UIType.Normal || page.mode != UIMode.HideOther)
+            {
+                return;
+            }
+            m_CurrentPageNodes.Remove(page);
+            m_CurrentPageNodes.Add(page);
+            for (int i = m_CurrentPageNodes.Count - 2; i >= 0; i--)
+            {
+                if (m_CurrentPageNodes[i].IsActive())
+                {
+                    m_CurrentPageNodes[i].Hide();
+                }
+            }
         }
 
         public static void ShowPage<T>() where T : TTUIPage, new()
         {
-            if (!m_allPages.TryGetValue(typeof(T), out TTUIPage page)) m_allPages.Add(typeof(T), page = new T());
+            TTUIPage page;
+            if (!m_AllPages.TryGetValue(typeof(T), out page))
+            {
+                page = new T();
+                m_AllPages.Add(typeof(T), page);
+            }
             page.Show();
         }
 
-        /// <summary>关闭页面：关的是栈顶页面时，回到栈里的上一个页面</summary>
+        /// <summary>
+        /// 关闭页面：关的是栈顶页面时，回到栈里的上一个页面
+        /// </summary>
         public static void ClosePage<T>() where T : TTUIPage
         {
-            if (!m_allPages.TryGetValue(typeof(T), out TTUIPage target)) return;
-            int i = m_currentPageNodes.IndexOf(target);
-            if (i >= 0) m_currentPageNodes.RemoveAt(i);
-            if (!target.isActive()) return;
-            if (i > 0 && i == m_currentPageNodes.Count) m_currentPageNodes[i - 1].Show();
+            TTUIPage target;
+            if (!m_AllPages.TryGetValue(typeof(T), out target))
+            {
+                return;
+            }
+            int index = m_CurrentPageNodes.IndexOf(target);
+            if (index >= 0)
+            {
+                m_CurrentPageNodes.RemoveAt(index);
+            }
+            if (!target.IsActive())
+            {
+                return;
+            }
+            if (index > 0 && index == m_CurrentPageNodes.Count)
+            {
+                m_CurrentPageNodes[index - 1].Show();
+            }
             target.Hide();
         }
     }

@@ -1,11 +1,17 @@
-// Stand-in for TTUI page framework: TTUIRoot ("UIRoot" > "Canvas" 720x1280 at (360,640) > NormalRoot, FixedRoot, PopupRoot, WordRoot; UICamera: orthographic, 1 unit = 1 screen px).
+// Stand-in for TTUI page framework: TTUIRoot ("UIRoot" > "Canvas" 720x1280 at (360,640) > NormalRoot, PopupRoot, WordRoot; UICamera: orthographic, 1 unit = 1 screen px).
 using UnityEngine;
 
 namespace PribeZa.UI
 {
     public class TTUIRoot : MonoBehaviour
     {
-        static TTUIRoot m_Instance;
+        private static TTUIRoot m_Instance;
+
+        public GameObject Canvas;
+        public Transform normalRoot;
+        public Transform popupRoot;
+        public Transform wordRoot;
+        public Camera uiCamera;
 
         static TTUIRoot()
         {
@@ -16,16 +22,15 @@ namespace PribeZa.UI
         {
             get
             {
-                if (m_Instance == null) InitRoot();
+                if (m_Instance == null)
+                {
+                    InitRoot();
+                }
                 return m_Instance;
             }
         }
 
-        public GameObject Canvas;
-        public Transform normalRoot, fixedRoot, popupRoot, wordRoot;
-        public Camera uiCamera;
-
-        static void InitRoot()
+        private static void InitRoot()
         {
             GameObject go = new GameObject("UIRoot");
             m_Instance = go.AddComponent<TTUIRoot>();
@@ -33,22 +38,21 @@ namespace PribeZa.UI
             canvas.localPosition = new Vector3(360, 640, 0);
             m_Instance.Canvas = canvas.gameObject;
             m_Instance.normalRoot = CreateRect("NormalRoot", canvas);
-            m_Instance.fixedRoot = CreateRect("FixedRoot", canvas);
             m_Instance.popupRoot = CreateRect("PopupRoot", canvas);
             m_Instance.wordRoot = CreateRect("WordRoot", canvas);
-            Camera cam = new GameObject("UICamera").AddComponent<Camera>();
-            cam.transform.SetParent(go.transform, false);
-            cam.transform.localPosition = new Vector3(360, 640, -100);
-            cam.orthographicSize = 640;
-            m_Instance.uiCamera = cam;
+            Camera uiCamera = new GameObject("UICamera").AddComponent<Camera>();
+            uiCamera.transform.SetParent(go.transform, false);
+            uiCamera.transform.localPosition = new Vector3(360, 640, -100);
+            uiCamera.orthographicSize = 640;
+            m_Instance.uiCamera = uiCamera;
         }
 
-        static RectTransform CreateRect(string name, Transform parent)
+        private static RectTransform CreateRect(string name, Transform parent)
         {
-            RectTransform rt = (RectTransform)new GameObject(name, true, true).transform;
-            rt.Attach(parent);
-            rt.sizeDelta = new Vector2(720, 1280);
-            return rt;
+            RectTransform rectTransform = (RectTransform)new GameObject(name, true, true).transform;
+            rectTransform.Attach(parent);
+            rectTransform.sizeDelta = new Vector2(720, 1280);
+            return rectTransform;
         }
     }
 }

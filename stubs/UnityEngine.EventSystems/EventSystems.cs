@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems (Unity UI): UIBehaviour, EventSystem, BaseEventData/PointerEventData, IPointerClickHandler, EventTrigger
+// Stand-in for UnityEngine.EventSystems (Unity UI): UIBehaviour, BaseEventData/PointerEventData, IPointerClickHandler, EventTrigger
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -6,32 +6,35 @@ namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
     {
-        protected virtual void Awake() { }
-    }
-
-    public class EventSystem : UIBehaviour
-    {
-        public static EventSystem current { get; }
+        protected virtual void Awake()
+        {
+        }
     }
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class PointerEventData : BaseEventData
     {
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 position, delta, pressPosition;
+        public Vector2 delta;
     }
 
-    public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerClickHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
 
-    public enum EventTriggerType { PointerClick }
+    public enum EventTriggerType
+    {
+        PointerClick
+    }
 
     public class EventTrigger : MonoBehaviour, IPointerClickHandler
     {
-        public class TriggerEvent : UnityEvent<BaseEventData> { }
+        public class TriggerEvent : UnityEvent<BaseEventData>
+        {
+        }
 
         public class Entry
         {
@@ -39,13 +42,18 @@ namespace UnityEngine.EventSystems
             public TriggerEvent callback = new TriggerEvent();
         }
 
-        public List<Entry> triggers { get; } = new List<Entry>();
+        private readonly List<Entry> m_Triggers = new List<Entry>();
+
+        public List<Entry> triggers
+        {
+            get { return m_Triggers; }
+        }
 
         public void OnPointerClick(PointerEventData eventData)
         {
-            foreach (Entry e in triggers.ToArray())
+            foreach (Entry entry in m_Triggers.ToArray())
             {
-                e.callback.Invoke(eventData);
+                entry.callback.Invoke(eventData);
             }
         }
     }

@@ -13,7 +13,12 @@ namespace UnityEngine.UI
         public Sprite sprite;
         [SerializeField]
         private float m_FillAmount = 1;
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
+
+        public float fillAmount
+        {
+            get { return m_FillAmount; }
+            set { m_FillAmount = Mathf.Clamp01(value); }
+        }
 
         public void SetNativeSize()
         {

@@ -7,39 +7,59 @@ namespace UnityEngine.UI
 {
     public class ScrollRect : UIBehaviour
     {
-        public class ScrollRectEvent : UnityEvent<Vector2> { }
+        public class ScrollRectEvent : UnityEvent<Vector2>
+        {
+        }
 
         public RectTransform content;
         public RectTransform viewport;
         public bool vertical = true;
-        public ScrollRectEvent onValueChanged { get; } = new ScrollRectEvent();
-        private Vector3 prevPosition;
+        private readonly ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
+        private Vector3 m_PrevPosition;
 
-        private Vector2 Hidden
+        public ScrollRectEvent onValueChanged
         {
-            get { return content.rect.size - (viewport != null ? viewport : (RectTransform)transform).rect.size; }
+            get { return m_OnValueChanged; }
+        }
+
+        /// <summary>
+        /// 内容比视口大出的部分，也就是能滚动的距离
+        /// </summary>
+        private Vector2 HiddenSize
+        {
+            get
+            {
+                RectTransform view = viewport != null ? viewport : (RectTransform)transform;
+                return content.rect.size - view.rect.size;
+            }
         }
 
         public Vector2 normalizedPosition
         {
-            get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
-            set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); }
-        }
-
-        private float GetNormalized(int axis)
-        {
-            Vector2 h = Hidden, p = content.anchoredPosition;
-            float hidden = axis == 0 ? h.x : h.y;
-            return hidden > 0 ? -(axis == 0 ? p.x : p.y) / hidden : 0;
-        }
-
-        private void SetNormalized(float value, int axis)
-        {
-            Vector2 h = Hidden, p = content.anchoredPosition;
-            float n = -(axis == 0 ? h.x : h.y) * value;
-            if (Math.Abs((axis == 0 ? p.x : p.y) - n) > 0.01f)
+            get { return new Vector2(GetNormalizedPosition(0), GetNormalizedPosition(1)); }
+            set
             {
-                content.anchoredPosition = axis == 0 ? new Vector2(n, p.y) : new Vector2(p.x, n);
+                SetNormalizedPosition(value.x, 0);
+                SetNormalizedPosition(value.y, 1);
+            }
+        }
+
+        private float GetNormalizedPosition(int axis)
+        {
+            Vector2 hiddenSize = HiddenSize;
+            Vector2 position = content.anchoredPosition;
+            float hidden = axis == 0 ? hiddenSize.x : hiddenSize.y;
+            return hidden > 0 ? -(axis == 0 ? position.x : position.y) / hidden : 0;
+        }
+
+        private void SetNormalizedPosition(float value, int axis)
+        {
+            Vector2 hiddenSize = HiddenSize;
+            Vector2 position = content.anchoredPosition;
+            float newPosition = -(axis == 0 ? hiddenSize.x : hiddenSize.y) * value;
+            if (Math.Abs((axis == 0 ? position.x : position.y) - newPosition) > 0.01f)
+            {
+                content.anchoredPosition = axis == 0 ? new Vector2(newPosition, position.y) : new Vector2(position.x, newPosition);
             }
         }
 
@@ -49,16 +69,17 @@ namespace UnityEngine.UI
 
         public virtual void OnDrag(PointerEventData eventData)
         {
-            Vector2 h = Hidden, p = content.anchoredPosition;
-            if (h.x > 0)
+            Vector2 hiddenSize = HiddenSize;
+            Vector2 position = content.anchoredPosition;
+            if (hiddenSize.x > 0)
             {
-                p.x = Math.Clamp(p.x + eventData.delta.x, -h.x, 0);
+                position.x = Math.Clamp(position.x + eventData.delta.x, -hiddenSize.x, 0);
             }
-            if (vertical && h.y > 0)
+            if (vertical && hiddenSize.y > 0)
             {
-                p.y = Math.Clamp(p.y + eventData.delta.y, -h.y, 0);
+                position.y = Math.Clamp(position.y + eventData.delta.y, -hiddenSize.y, 0);
             }
-            content.anchoredPosition = p;
+            content.anchoredPosition = position;
         }
 
         public virtual void OnEndDrag(PointerEventData eventData)
@@ -67,10 +88,10 @@ namespace UnityEngine.UI
 
         void LateUpdate()
         {
-            if (content.anchoredPosition != prevPosition)
+            if (content.anchoredPosition != m_PrevPosition)
             {
-                prevPosition = content.anchoredPosition;
-                onValueChanged.Invoke(normalizedPosition);
+                m_PrevPosition = content.anchoredPosition;
+                m_OnValueChanged.Invoke(normalizedPosition);
             }
         }
     }

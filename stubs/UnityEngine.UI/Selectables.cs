@@ -11,15 +11,22 @@ namespace UnityEngine.UI
 
     public class Button : Selectable, IPointerClickHandler
     {
-        public class ButtonClickedEvent : UnityEvent { }
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
 
-        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
+        private readonly ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get { return m_OnClick; }
+        }
 
         public void OnPointerClick(PointerEventData eventData)
         {
             if (isActiveAndEnabled && interactable)
             {
-                onClick.Invoke();
+                m_OnClick.Invoke();
             }
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (the Unity engine): the player loop (Engine), Time, coroutines and yield instructions, message dispatch
+// Stand-in for UnityEngine (the Unity engine): the player loop (Engine), Time, coroutines and yield instructions, message dispatch, ResourceRequest
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -6,152 +6,256 @@ using System.Reflection;
 
 namespace UnityEngine
 {
+    /// <summary>
+    /// 帧循环：每帧依次 Start、Update、协程、LateUpdate、帧末协程，最后销毁本帧 Destroy 的物体
+    /// </summary>
     public static class Engine
     {
-        public const float FrameTime = 1f / 30f;
+        private const float FrameTime = 1f / 30f;
+
         public static event Action Resetting;
-        public static List<GameObject> Roots { get; } = new List<GameObject>();
-        public static int Errors { get; internal set; }
+
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<Object> pending = new List<Object>();
-        static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-        internal static long frame;
-        static bool eof;
+        internal static readonly List<Object> destroyQueue = new List<Object>();
+        private static readonly Dictionary<(Type, string), MethodInfo> messageMethods = new Dictionary<(Type, string), MethodInfo>();
+        private static long frameCount;
+        private static bool atEndOfFrame;
+
+        public static List<GameObject> Roots { get; } = new List<GameObject>();
+
+        public static int Errors { get; internal set; }
 
         public static void Reset()
         {
+            //OnDestroy 里可能又建了物体，最多清五遍
             for (int k = 0; k < 5 && Roots.Count > 0; k++)
             {
-                foreach (var g in Roots.ToArray()) DestroyNow(g);
+                foreach (GameObject root in Roots.ToArray())
+                {
+                    DestroyNow(root);
+                }
             }
-            Roots.Clear(); behaviours.Clear(); coroutines.Clear(); pending.Clear();
-            frame = 0; Time.time = Time.deltaTime = 0; 
-            Input.Clear(); Resources.cache.Clear(); PlayerPrefs.data = null;
+            Roots.Clear();
+            behaviours.Clear();
+            coroutines.Clear();
+            destroyQueue.Clear();
+            frameCount = 0;
+            Time.time = 0;
+            Time.deltaTime = 0;
+            Input.Clear();
+            Resources.cache.Clear();
+            PlayerPrefs.data = null;
             Resetting?.Invoke();
         }
 
         public static void Run(float seconds)
         {
-            long end = frame + (long)Math.Ceiling(seconds / FrameTime - 1e-4);
-            while (frame < end) Step();
+            long endFrame = frameCount + (long)Math.Ceiling(seconds / FrameTime - 1e-4);
+            while (frameCount < endFrame)
+            {
+                Step();
+            }
         }
 
         public static void Step()
         {
-            frame++;
-            Time.time = (float)(frame * (double)FrameTime); Time.deltaTime = FrameTime;
+            frameCount++;
+            Time.time = (float)(frameCount * (double)FrameTime);
+            Time.deltaTime = FrameTime;
             Input.Begin();
-            behaviours.RemoveAll(b => b.dead);
-            foreach (var b in behaviours.ToArray())
+            behaviours.RemoveAll(behaviour => behaviour.dead);
+            foreach (MonoBehaviour behaviour in behaviours.ToArray())
             {
-                if (!b.dead && !b.started && b.awoken && b.isActiveAndEnabled) { b.started = true; Send(b, "Start"); }
+                if (!behaviour.dead && !behaviour.started && behaviour.awoken && behaviour.gameObject.activeInHierarchy)
+                {
+                    behaviour.started = true;
+                    Send(behaviour, "Start");
+                }
             }
-            Each("Update");
+            SendToStarted("Update");
             RunCoroutines(false);
-            Each("LateUpdate");
+            SendToStarted("LateUpdate");
             RunCoroutines(true);
-            while (pending.Count > 0)
+            while (destroyQueue.Count > 0)
             {
-                var o = pending[0]; pending.RemoveAt(0); DestroyNow(o);
+                Object target = destroyQueue[0];
+                destroyQueue.RemoveAt(0);
+                DestroyNow(target);
             }
             Input.End();
         }
 
-        static void Each(string m)
+        private static void SendToStarted(string message)
         {
-            foreach (var b in behaviours.ToArray())
+            foreach (MonoBehaviour behaviour in behaviours.ToArray())
             {
-                if (!b.dead && b.started && b.isActiveAndEnabled) Send(b, m);
-            }
-        }
-
-        static void RunCoroutines(bool atEnd)
-        {
-            eof = atEnd;
-            foreach (var c in coroutines.ToArray())
-            {
-                if (!c.done && !c.owner) c.done = true;
-                if (!c.done && Ready(c)) Advance(c);
-            }
-            coroutines.RemoveAll(c => c.done);
-            eof = false;
-        }
-
-        static bool Ready(Coroutine c)
-        {
-            if (c.wait is WaitForEndOfFrame) return eof && (c.frame < frame || !c.eof);
-            if (eof || c.frame >= frame) return false;
-            return c.wait is WaitForSeconds ? Time.time >= c.until - 1e-4f : !(c.wait is Coroutine o) || o.done;
-        }
-
-        internal static void Advance(Coroutine c)
-        {
-            while (!c.done)
-            {
-                var e = c.stack.Peek();
-                bool more;
-                try { more = e.MoveNext(); }
-                catch (Exception x) { Debug.LogException(x); c.done = true; return; }
-                if (!more)
+                if (!behaviour.dead && behaviour.started && behaviour.gameObject.activeInHierarchy)
                 {
-                    c.stack.Pop();
-                    if (c.stack.Count > 0) continue;
-                    c.done = true;
-                    foreach (var x in coroutines.ToArray()) if (!x.done && x.wait == c) Advance(x);
-                    return;
+                    Send(behaviour, message);
                 }
-                if (e.Current is IEnumerator n) { c.stack.Push(n); continue; }
-                c.wait = e.Current; c.frame = frame; c.eof = eof;
-                if (c.wait is WaitForSeconds w) c.until = Time.time + w.seconds;
+            }
+        }
+
+        private static void RunCoroutines(bool endOfFrame)
+        {
+            atEndOfFrame = endOfFrame;
+            foreach (Coroutine coroutine in coroutines.ToArray())
+            {
+                if (!coroutine.done && coroutine.owner == null)
+                {
+                    coroutine.done = true;
+                }
+                if (!coroutine.done && IsReady(coroutine))
+                {
+                    Advance(coroutine);
+                }
+            }
+            coroutines.RemoveAll(coroutine => coroutine.done);
+            atEndOfFrame = false;
+        }
+
+        /// <summary>
+        /// 协程等的东西到了没有：WaitForEndOfFrame 等到帧末，WaitForSeconds 等到时间，其他（null、ResourceRequest）等到下一帧
+        /// </summary>
+        private static bool IsReady(Coroutine coroutine)
+        {
+            if (coroutine.waitFor is WaitForEndOfFrame)
+            {
+                return atEndOfFrame && (coroutine.yieldFrame < frameCount || !coroutine.yieldedAtEndOfFrame);
+            }
+            if (atEndOfFrame || coroutine.yieldFrame >= frameCount)
+            {
+                return false;
+            }
+            if (coroutine.waitFor is WaitForSeconds)
+            {
+                return Time.time >= coroutine.resumeTime - 1e-4f;
+            }
+            return true;
+        }
+
+        internal static void Advance(Coroutine coroutine)
+        {
+            bool hasMore;
+            try
+            {
+                hasMore = coroutine.routine.MoveNext();
+            }
+            catch (Exception exception)
+            {
+                Debug.LogException(exception);
+                coroutine.done = true;
                 return;
             }
+            if (!hasMore)
+            {
+                coroutine.done = true;
+                return;
+            }
+            coroutine.waitFor = coroutine.routine.Current;
+            coroutine.yieldFrame = frameCount;
+            coroutine.yieldedAtEndOfFrame = atEndOfFrame;
+            if (coroutine.waitFor is WaitForSeconds delay)
+            {
+                coroutine.resumeTime = Time.time + delay.seconds;
+            }
         }
 
-        internal static void Send(Component c, string m)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            var t = c.GetType();
-            if (!methods.TryGetValue((t, m), out var mi))
+            foreach (Coroutine coroutine in coroutines)
             {
-                for (var b = t; mi == null && b != typeof(Component); b = b.BaseType)
+                if (ReferenceEquals(coroutine.owner, owner))
                 {
-                    mi = b.GetMethod(m, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                    coroutine.done = true;
                 }
-                methods[(t, m)] = mi;
             }
-            if (mi == null) return;
-            try { mi.Invoke(c, null); }
-            catch (TargetInvocationException x) { Debug.LogException(x.InnerException); }
         }
 
-        internal static void DestroyNow(Object o)
+        /// <summary>
+        /// 按名字调用组件的消息方法（Awake、Start、Update...），找不到就不调用
+        /// </summary>
+        internal static void Send(Component component, string message)
         {
-            if (!o) return;
-            if (o is GameObject g)
+            Type componentType = component.GetType();
+            MethodInfo method;
+            if (!messageMethods.TryGetValue((componentType, message), out method))
             {
-                if (g.scene && g.activeInHierarchy) g.Deactivate();
-                g.transform.Detach();
-                g.Kill();
+                for (Type declaringType = componentType; method == null && declaringType != typeof(Component); declaringType = declaringType.BaseType)
+                {
+                    method = declaringType.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                }
+                messageMethods[(componentType, message)] = method;
             }
-            else if (o is Component c)
+            if (method == null)
             {
-                if (c is Transform) return;
-                if (c.go.scene && c.awoken && c.go.activeInHierarchy && (!(c is Behaviour b) || b.enabled)) Send(c, "OnDisable");
-                if (c.awoken) Send(c, "OnDestroy");
-                c.dead = true; c.go.comps.Remove(c);
+                return;
             }
-            else o.dead = true;
+            try
+            {
+                method.Invoke(component, null);
+            }
+            catch (TargetInvocationException exception)
+            {
+                Debug.LogException(exception.InnerException);
+            }
         }
 
+        internal static void DestroyNow(Object target)
+        {
+            if (target == null)
+            {
+                return;
+            }
+            if (target is GameObject go)
+            {
+                if (go.scene && go.activeInHierarchy)
+                {
+                    go.Deactivate();
+                }
+                go.transform.Detach();
+                go.Kill();
+                return;
+            }
+            Component component = (Component)target;
+            if (component.gameObject.scene && component.awoken && component.gameObject.activeInHierarchy)
+            {
+                Send(component, "OnDisable");
+            }
+            if (component.awoken)
+            {
+                Send(component, "OnDestroy");
+            }
+            component.dead = true;
+            component.gameObject.components.Remove(component);
+        }
+
+        /// <summary>
+        /// 场景里所有 T 组件，按层级先序
+        /// </summary>
         internal static IEnumerable<T> Scene<T>() where T : Component
         {
-            var stack = new Stack<Transform>();
-            for (int i = Roots.Count - 1; i >= 0; i--) stack.Push(Roots[i].transform);
+            Stack<GameObject> stack = new Stack<GameObject>();
+            for (int i = Roots.Count - 1; i >= 0; i--)
+            {
+                stack.Push(Roots[i]);
+            }
             while (stack.Count > 0)
             {
-                var t = stack.Pop();
-                foreach (var c in t.go.comps.ToArray()) if (c is T x) yield return x;
-                for (int i = t.kids.Count - 1; i >= 0; i--) stack.Push(t.kids[i]);
+                GameObject go = stack.Pop();
+                foreach (Component component in go.components.ToArray())
+                {
+                    if (component is T found)
+                    {
+                        yield return found;
+                    }
+                }
+                GameObject[] children = go.Children();
+                for (int i = children.Length - 1; i >= 0; i--)
+                {
+                    stack.Push(children[i]);
+                }
             }
         }
     }
@@ -159,13 +263,18 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
+
         public static float deltaTime { get; internal set; }
     }
 
     public sealed class WaitForSeconds
     {
-        internal float seconds;
-        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+        internal readonly float seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            this.seconds = seconds;
+        }
     }
 
     public sealed class WaitForEndOfFrame
@@ -175,16 +284,22 @@ namespace UnityEngine
     public sealed class Coroutine
     {
         internal MonoBehaviour owner;
-        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-        internal object wait;
-        internal float until;
-        internal long frame;
-        internal bool done, eof;
+        internal IEnumerator routine;
+        internal object waitFor;
+        internal float resumeTime;
+        internal long yieldFrame;
+        internal bool yieldedAtEndOfFrame;
+        internal bool done;
     }
 
+    /// <summary>
+    /// 资源同步读取，请求一开始就完成
+    /// </summary>
     public class ResourceRequest
     {
-        public bool isDone => true;
-        public Object asset { get; internal set; }
+        public bool isDone
+        {
+            get { return true; }
+        }
     }
 }

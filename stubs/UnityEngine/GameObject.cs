@@ -8,112 +8,232 @@ namespace UnityEngine
 {
     public sealed class GameObject : Object
     {
-        internal readonly List<Component> comps = new List<Component>();
-        internal bool scene, active = true;
         public string tag = "Untagged";
+        internal readonly List<Component> components = new List<Component>();
+        internal bool scene;
+        internal bool active = true;
 
         public GameObject(string name) : this(name, true, false)
         {
             transform.Attach(null);
         }
 
-        internal GameObject(string name, bool scene, bool rect)
+        /// <summary>
+        /// inScene 为 false 时是预制体，不进场景，组件不收消息
+        /// </summary>
+        internal GameObject(string name, bool inScene, bool withRectTransform)
         {
-            this.name = name; this.scene = scene;
-            transform = rect ? new RectTransform() : new Transform();
-            transform.go = this; comps.Add(transform);
+            this.name = name;
+            scene = inScene;
+            transform = withRectTransform ? new RectTransform() : new Transform();
+            transform.go = this;
+            components.Add(transform);
         }
 
-        public Transform transform { get; private set; }
-        public GameObject gameObject => this;
-        public bool activeSelf => active;
-        public bool activeInHierarchy => active && (transform.p is null || transform.p.go.activeInHierarchy);
+        public Transform transform { get; }
+
+        public GameObject gameObject
+        {
+            get { return this; }
+        }
+
+        public bool activeSelf
+        {
+            get { return active; }
+        }
+
+        public bool activeInHierarchy
+        {
+            get { return active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy); }
+        }
 
         public void SetActive(bool value)
         {
-            if (value == active) return;
-            bool was = activeInHierarchy;
+            if (value == active)
+            {
+                return;
+            }
+            bool wasActive = activeInHierarchy;
             active = value;
-            if (!scene || dead) return;
-            if (!was && activeInHierarchy) Activate();
-            else if (was && !activeInHierarchy) Deactivate();
+            if (!scene || dead)
+            {
+                return;
+            }
+            if (!wasActive && activeInHierarchy)
+            {
+                Activate();
+            }
+            else if (wasActive && !activeInHierarchy)
+            {
+                Deactivate();
+            }
         }
 
+        /// <summary>
+        /// 在层级里变为激活：组件第一次收到 Awake，每次收到 OnEnable，然后是激活的子物体
+        /// </summary>
         internal void Activate()
         {
-            foreach (var c in comps.ToArray())
+            foreach (Component component in components.ToArray())
             {
-                if (c.dead) continue;
-                if (!c.awoken) { c.awoken = true; Engine.Send(c, "Awake"); }
-                if (!(c is Behaviour b) || b.enabled) Engine.Send(c, "OnEnable");
+                if (component.dead)
+                {
+                    continue;
+                }
+                if (!component.awoken)
+                {
+                    component.awoken = true;
+                    Engine.Send(component, "Awake");
+                }
+                Engine.Send(component, "OnEnable");
             }
-            foreach (var k in transform.kids.ToArray()) if (k.go.active) k.go.Activate();
+            foreach (GameObject child in Children())
+            {
+                if (child.active)
+                {
+                    child.Activate();
+                }
+            }
         }
 
         internal void Deactivate()
         {
-            foreach (var c in comps.ToArray())
+            foreach (Component component in components.ToArray())
             {
-                if (c.awoken && (!(c is Behaviour b) || b.enabled)) Engine.Send(c, "OnDisable");
-                if (c is MonoBehaviour m) m.StopAllCoroutines();
+                if (component.awoken)
+                {
+                    Engine.Send(component, "OnDisable");
+                }
+                if (component is MonoBehaviour behaviour)
+                {
+                    Engine.StopCoroutines(behaviour);
+                }
             }
-            foreach (var k in transform.kids.ToArray()) if (k.go.active) k.go.Deactivate();
+            foreach (GameObject child in Children())
+            {
+                if (child.active)
+                {
+                    child.Deactivate();
+                }
+            }
         }
 
         internal void Kill()
         {
-            foreach (var c in comps.ToArray()) if (c.awoken) Engine.Send(c, "OnDestroy");
-            foreach (var c in comps) c.dead = true;
+            foreach (Component component in components.ToArray())
+            {
+                if (component.awoken)
+                {
+                    Engine.Send(component, "OnDestroy");
+                }
+            }
+            foreach (Component component in components)
+            {
+                component.dead = true;
+            }
             dead = true;
-            foreach (var k in transform.kids.ToArray()) k.go.Kill();
+            foreach (GameObject child in Children())
+            {
+                child.Kill();
+            }
         }
 
-        public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
-
-        public Component AddComponent(Type type)
+        /// <summary>
+        /// 子物体的快照（消息里可能增删子物体）
+        /// </summary>
+        internal GameObject[] Children()
         {
-            foreach (RequireComponent a in type.GetCustomAttributes(typeof(RequireComponent), true))
+            GameObject[] children = new GameObject[transform.childCount];
+            for (int i = 0; i < children.Length; i++)
             {
-                if (GetComponent(a.type) == null) AddComponent(a.type);
+                children[i] = transform.GetChild(i).gameObject;
             }
-            var c = (Component)Activator.CreateInstance(type, true);
-            c.go = this; comps.Add(c);
-            if (scene && c is MonoBehaviour m) Engine.behaviours.Add(m);
+            return children;
+        }
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        internal Component AddComponent(Type type)
+        {
+            foreach (RequireComponent requirement in type.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                if (GetComponent(requirement.type) == null)
+                {
+                    AddComponent(requirement.type);
+                }
+            }
+            Component component = (Component)Activator.CreateInstance(type, true);
+            component.go = this;
+            components.Add(component);
+            if (scene && component is MonoBehaviour behaviour)
+            {
+                Engine.behaviours.Add(behaviour);
+            }
             if (scene && activeInHierarchy)
             {
-                c.awoken = true; Engine.Send(c, "Awake");
-                if (!(c is Behaviour b) || b.enabled) Engine.Send(c, "OnEnable");
+                component.awoken = true;
+                Engine.Send(component, "Awake");
+                Engine.Send(component, "OnEnable");
             }
-            return c;
+            return component;
         }
 
-        public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType);
-        public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
+        public T GetComponent<T>()
+        {
+            return (T)(object)GetComponent(typeof(T));
+        }
 
+        internal Component GetComponent(Type type)
+        {
+            return components.FirstOrDefault(type.IsInstanceOfType);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return components.OfType<T>().ToArray();
+        }
+
+        /// <summary>
+        /// 按名字找激活的物体；名字带 "/" 时按根物体下的路径找
+        /// </summary>
         public static GameObject Find(string name)
         {
             if (name.Contains("/"))
             {
-                var parts = name.Split('/', 2);
-                foreach (var r in Engine.Roots)
+                string[] rootAndPath = name.Split('/', 2);
+                foreach (GameObject root in Engine.Roots)
                 {
-                    var t = r.name == parts[0] ? r.transform.Find(parts[1]) : null;
-                    if (t is object && t.go.activeInHierarchy) return t.go;
+                    Transform found = root.name == rootAndPath[0] ? root.transform.Find(rootAndPath[1]) : null;
+                    if (found is object && found.gameObject.activeInHierarchy)
+                    {
+                        return found.gameObject;
+                    }
                 }
                 return null;
             }
-            return Engine.Roots.Select(r => Search(r, name)).FirstOrDefault(g => g is object);
+            return Engine.Roots.Select(root => Search(root, name)).FirstOrDefault(found => found is object);
         }
 
-        static GameObject Search(GameObject g, string name)
+        private static GameObject Search(GameObject go, string name)
         {
-            if (!g.active) return null;
-            if (g.name == name) return g;
-            foreach (var k in g.transform.kids)
+            if (!go.active)
             {
-                var f = Search(k.go, name);
-                if (f is object) return f;
+                return null;
+            }
+            if (go.name == name)
+            {
+                return go;
+            }
+            foreach (GameObject child in go.Children())
+            {
+                GameObject found = Search(child, name);
+                if (found is object)
+                {
+                    return found;
+                }
             }
             return null;
         }
@@ -124,29 +244,38 @@ namespace UnityEngine
         internal GameObject go;
         internal bool awoken;
 
-        public GameObject gameObject => go;
-        public Transform transform => go.transform;
-        public override string name { get => go.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
-        public T GetComponent<T>() => go.GetComponent<T>();
+        public GameObject gameObject
+        {
+            get { return go; }
+        }
+
+        public Transform transform
+        {
+            get { return go.transform; }
+        }
+
+        public override string name
+        {
+            get { return go.name; }
+        }
+
+        public string tag
+        {
+            get { return go.tag; }
+        }
+
+        public T GetComponent<T>()
+        {
+            return go.GetComponent<T>();
+        }
     }
 
     public class Behaviour : Component
     {
-        [SerializeField] bool m_Enabled = true;
-
-        public bool enabled
+        public bool isActiveAndEnabled
         {
-            get => m_Enabled;
-            set
-            {
-                if (value == m_Enabled) return;
-                m_Enabled = value;
-                if (go.scene && awoken && !dead && go.activeInHierarchy) Engine.Send(this, value ? "OnEnable" : "OnDisable");
-            }
+            get { return go.activeInHierarchy; }
         }
-
-        public bool isActiveAndEnabled => m_Enabled && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -160,16 +289,12 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
                 return null;
             }
-            var c = new Coroutine { owner = this };
-            c.stack.Push(routine);
-            Engine.coroutines.Add(c);
-            Engine.Advance(c);
-            return c;
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var c in Engine.coroutines) if (ReferenceEquals(c.owner, this)) c.done = true;
+            Coroutine coroutine = new Coroutine();
+            coroutine.owner = this;
+            coroutine.routine = routine;
+            Engine.coroutines.Add(coroutine);
+            Engine.Advance(coroutine);
+            return coroutine;
         }
     }
 }

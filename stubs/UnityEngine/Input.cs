@@ -5,47 +5,89 @@ namespace UnityEngine
 {
     public static class Input
     {
-        static readonly Queue<(Vector3, bool)> mouse = new Queue<(Vector3, bool)>();
-        static HashSet<KeyCode> pressed = new HashSet<KeyCode>(), keys = new HashSet<KeyCode>();
-        static bool held, down;
+        /// <summary>
+        /// 宿主送来的鼠标状态，每帧取一个
+        /// </summary>
+        private static readonly Queue<MouseState> m_MouseStates = new Queue<MouseState>();
+        private static HashSet<KeyCode> m_PressedKeys = new HashSet<KeyCode>();
+        private static HashSet<KeyCode> m_FrameKeys = new HashSet<KeyCode>();
+        private static bool m_ButtonHeld;
+        private static bool m_ButtonDown;
+
+        private struct MouseState
+        {
+            public Vector3 position;
+            public bool held;
+        }
 
         public static Vector3 mousePosition { get; private set; }
 
-        public static void SetMouse(Vector3 screenPos, bool held) => mouse.Enqueue((screenPos, held));
-        public static void PressKey(KeyCode k) => pressed.Add(k);
+        public static void SetMouse(Vector3 screenPos, bool held)
+        {
+            m_MouseStates.Enqueue(new MouseState { position = screenPos, held = held });
+        }
 
-        public static bool GetMouseButtonDown(int button) => button == 0 && down;
-        public static bool GetMouseButton(int button) => button == 0 && held;
-        public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
-        public static bool GetKey(KeyCode key) => keys.Contains(key);
+        public static void PressKey(KeyCode key)
+        {
+            m_PressedKeys.Add(key);
+        }
+
+        public static bool GetMouseButtonDown(int button)
+        {
+            return button == 0 && m_ButtonDown;
+        }
+
+        public static bool GetMouseButton(int button)
+        {
+            return button == 0 && m_ButtonHeld;
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return m_FrameKeys.Contains(key);
+        }
+
+        public static bool GetKey(KeyCode key)
+        {
+            return m_FrameKeys.Contains(key);
+        }
 
         internal static void Begin()
         {
-            if (mouse.Count > 0)
+            if (m_MouseStates.Count > 0)
             {
-                var (p, h) = mouse.Dequeue();
-                mousePosition = p; down = h && !held; held = h;
+                MouseState state = m_MouseStates.Dequeue();
+                mousePosition = state.position;
+                m_ButtonDown = state.held && !m_ButtonHeld;
+                m_ButtonHeld = state.held;
             }
-            keys = pressed;
-            pressed = new HashSet<KeyCode>();
+            m_FrameKeys = m_PressedKeys;
+            m_PressedKeys = new HashSet<KeyCode>();
         }
 
         internal static void End()
         {
-            down = false;
-            keys.Clear();
+            m_ButtonDown = false;
+            m_FrameKeys.Clear();
         }
 
         internal static void Clear()
         {
-            mouse.Clear(); pressed.Clear(); keys.Clear();
-            held = down = false;
+            m_MouseStates.Clear();
+            m_PressedKeys.Clear();
+            m_FrameKeys.Clear();
+            m_ButtonHeld = false;
+            m_ButtonDown = false;
             mousePosition = Vector3.zero;
         }
     }
 
     public enum KeyCode
     {
-        Escape = 27, Space = 32, A = 97, D = 100, Q = 113
+        Escape = 27,
+        Space = 32,
+        A = 97,
+        D = 100,
+        Q = 113
     }
 }

@@ -1,6 +1,5 @@
-// Stand-in for UnityEngine (the Unity engine): Object (Unity's == null after Destroy, Instantiate with reference remapping, Destroy)
+// Stand-in for UnityEngine (the Unity engine): Object (Unity's == null after Destroy, Instantiate of a GameObject with reference remapping, Destroy)
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -8,113 +7,176 @@ namespace UnityEngine
 {
     public class Object
     {
-        static int lastId;
+        private static int lastId;
         internal readonly int id = ++lastId;
         internal bool dead;
 
         public virtual string name { get; set; }
 
-        public override bool Equals(object o) => ReferenceEquals(this, o) || o == null && dead;
-        public override int GetHashCode() => id;
-        public override string ToString() => name + " (" + GetType().Name + ")";
-
-        public static bool operator ==(Object a, Object b)
+        /// <summary>
+        /// 和 == 一致：销毁后等于 null
+        /// </summary>
+        public override bool Equals(object other)
         {
-            bool x = !a, y = !b;
-            return x || y ? x && y : ReferenceEquals(a, b);
+            return ReferenceEquals(this, other) || other == null && dead;
         }
 
-        public static bool operator !=(Object a, Object b) => !(a == b);
+        public override int GetHashCode()
+        {
+            return id;
+        }
 
-        public static implicit operator bool(Object o) => !ReferenceEquals(o, null) && !o.dead;
+        public static bool operator ==(Object left, Object right)
+        {
+            bool leftMissing = ReferenceEquals(left, null) || left.dead;
+            bool rightMissing = ReferenceEquals(right, null) || right.dead;
+            if (leftMissing || rightMissing)
+            {
+                return leftMissing && rightMissing;
+            }
+            return ReferenceEquals(left, right);
+        }
+
+        public static bool operator !=(Object left, Object right)
+        {
+            return !(left == right);
+        }
 
         public static void Destroy(Object obj)
         {
-            if (obj) Engine.pending.Add(obj);
+            if (obj != null)
+            {
+                Engine.destroyQueue.Add(obj);
+            }
         }
 
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, true);
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, true);
-
-        internal static Object Clone(Object original, Transform parent, bool scene)
+        public static GameObject Instantiate(GameObject original)
         {
-            var src = original as GameObject ?? ((Component)original).go;
-            var map = new Dictionary<object, object>();
-            var copy = CloneTree(src, map, scene);
-            foreach (var kv in map)
-            {
-                if (kv.Key is Component c && !(c is Transform)) CopyFields(c, kv.Value, map);
-            }
-            copy.name = src.name + "(Clone)";
-            copy.transform.Attach(parent);
-            if (scene)
-            {
-                foreach (var v in map.Values) if (v is MonoBehaviour m) Engine.behaviours.Add(m);
-                if (copy.activeInHierarchy) copy.Activate();
-            }
-            return (Object)map[original];
+            return Clone(original, null, true);
         }
 
-        static GameObject CloneTree(GameObject src, Dictionary<object, object> map, bool scene)
+        public static GameObject Instantiate(GameObject original, Transform parent)
         {
-            var st = src.transform;
-            var g = new GameObject(src.name, scene, st is RectTransform) { tag = src.tag };
-            g.active = src.active;
-            var t = g.transform;
-            t.lp = st.lp; t.lr = st.lr; t.ls = st.ls;
-            if (st is RectTransform sr) { var r = (RectTransform)t; r.sizeDelta = sr.sizeDelta; r.pivot = sr.pivot; }
-            map[src] = g; map[st] = t;
-            foreach (var c in src.comps)
-            {
-                if (c is Transform) continue;
-                var n = (Component)Activator.CreateInstance(c.GetType(), true);
-                n.go = g; g.comps.Add(n); map[c] = n;
-            }
-            foreach (var k in st.kids)
-            {
-                var child = CloneTree(k.go, map, scene).transform;
-                child.p = t; t.kids.Add(child);
-            }
-            return g;
+            return Clone(original, parent, true);
         }
 
-        static void CopyFields(object from, object to, Dictionary<object, object> map)
+        /// <summary>
+        /// 复制物体及子物体，组件的序列化字段里指向原物体内部的引用改指向副本
+        /// </summary>
+        internal static GameObject Clone(GameObject original, Transform parent, bool inScene)
         {
-            for (var t = from.GetType(); t != typeof(Object); t = t.BaseType)
+            Dictionary<object, object> copies = new Dictionary<object, object>();
+            GameObject copy = CloneTree(original, copies, inScene);
+            foreach (KeyValuePair<object, object> pair in copies)
             {
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                if (pair.Key is Component component && !(component is Transform))
                 {
-                    if (Serialized(f)) f.SetValue(to, Remap(f.GetValue(from), map));
+                    CopyFields(component, pair.Value, copies);
+                }
+            }
+            copy.name = original.name + "(Clone)";
+            copy.transform.Attach(parent);
+            if (inScene)
+            {
+                foreach (object clone in copies.Values)
+                {
+                    if (clone is MonoBehaviour behaviour)
+                    {
+                        Engine.behaviours.Add(behaviour);
+                    }
+                }
+                if (copy.activeInHierarchy)
+                {
+                    copy.Activate();
+                }
+            }
+            return copy;
+        }
+
+        private static GameObject CloneTree(GameObject original, Dictionary<object, object> copies, bool inScene)
+        {
+            Transform originalTransform = original.transform;
+            GameObject copy = new GameObject(original.name, inScene, originalTransform is RectTransform);
+            copy.tag = original.tag;
+            copy.active = original.active;
+            Transform copyTransform = copy.transform;
+            copyTransform.localPosition = originalTransform.localPosition;
+            copyTransform.m_LocalRotation = originalTransform.m_LocalRotation;
+            copyTransform.localScale = originalTransform.localScale;
+            if (originalTransform is RectTransform originalRect)
+            {
+                RectTransform copyRect = (RectTransform)copyTransform;
+                copyRect.sizeDelta = originalRect.sizeDelta;
+                copyRect.pivot = originalRect.pivot;
+            }
+            copies[original] = copy;
+            copies[originalTransform] = copyTransform;
+            foreach (Component component in original.components)
+            {
+                if (component is Transform)
+                {
+                    continue;
+                }
+                Component clone = (Component)Activator.CreateInstance(component.GetType(), true);
+                clone.go = copy;
+                copy.components.Add(clone);
+                copies[component] = clone;
+            }
+            foreach (GameObject child in original.Children())
+            {
+                CloneTree(child, copies, inScene).transform.Attach(copyTransform);
+            }
+            return copy;
+        }
+
+        private static void CopyFields(object original, object copy, Dictionary<object, object> copies)
+        {
+            for (Type type = original.GetType(); type != typeof(Object); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (IsSerialized(field))
+                    {
+                        field.SetValue(copy, Remap(field.GetValue(original), copies));
+                    }
                 }
             }
         }
 
-        static bool Serialized(FieldInfo f)
+        /// <summary>
+        /// Unity 会复制的字段：public 或 [SerializeField]，值类型、字符串、Object 或它们的数组
+        /// </summary>
+        private static bool IsSerialized(FieldInfo field)
         {
-            if (f.IsNotSerialized || f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true))) return false;
-            var t = f.FieldType;
-            if (t.IsArray) t = t.GetElementType();
-            else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) t = t.GetGenericArguments()[0];
-            return t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t);
+            if (field.IsDefined(typeof(NonSerializedAttribute), false) || field.IsInitOnly || !(field.IsPublic || field.IsDefined(typeof(SerializeField), true)))
+            {
+                return false;
+            }
+            Type type = field.FieldType.IsArray ? field.FieldType.GetElementType() : field.FieldType;
+            return type.IsValueType || type == typeof(string) || typeof(Object).IsAssignableFrom(type);
         }
 
-        static object Remap(object v, Dictionary<object, object> map)
+        private static object Remap(object value, Dictionary<object, object> copies)
         {
-            if (v is Object o) return map.TryGetValue(o, out var n) ? n : o;
-            if (v is Array a)
+            if (value is Object original)
             {
-                var r = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-                for (int i = 0; i < a.Length; i++) r.SetValue(Remap(a.GetValue(i), map), i);
-                return r;
+                object copy;
+                if (copies.TryGetValue(original, out copy))
+                {
+                    return copy;
+                }
+                return original;
             }
-            if (v is IList l && !(v is string))
+            if (value is Array array)
             {
-                var r = (IList)Activator.CreateInstance(v.GetType());
-                foreach (var x in l) r.Add(Remap(x, map));
-                return r;
+                Array copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
+                for (int i = 0; i < array.Length; i++)
+                {
+                    copy.SetValue(Remap(array.GetValue(i), copies), i);
+                }
+                return copy;
             }
-            return v;
+            return value;
         }
     }
 }

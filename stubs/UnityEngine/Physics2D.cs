@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (the Unity engine): Physics2D.OverlapPoint, Collider2D, BoxCollider2D, LayerMask
+// Stand-in for UnityEngine (the Unity engine): Physics2D.OverlapPoint, Collider2D, BoxCollider2D, LayerMask (NameToLayer)
 using System;
 using System.Collections.Generic;
 
@@ -6,12 +6,18 @@ namespace UnityEngine
 {
     public static class Physics2D
     {
+        /// <summary>
+        /// 点中的碰撞盒里取最后创建的那个
+        /// </summary>
         public static Collider2D OverlapPoint(Vector2 point)
         {
             Collider2D hit = null;
-            foreach (var c in Engine.Scene<BoxCollider2D>())
+            foreach (BoxCollider2D collider in Engine.Scene<BoxCollider2D>())
             {
-                if (c.isActiveAndEnabled && c.Contains(point) && (hit is null || c.id > hit.id)) hit = c;
+                if (collider.isActiveAndEnabled && collider.Contains(point) && (hit is null || collider.id > hit.id))
+                {
+                    hit = collider;
+                }
             }
             return hit;
         }
@@ -23,26 +29,34 @@ namespace UnityEngine
 
     public class BoxCollider2D : Collider2D
     {
-        public Vector2 size = Vector2.one;
+        public Vector2 size;
 
-        internal bool Contains(Vector2 p)
+        internal bool Contains(Vector2 point)
         {
-            var s = transform.lossyScale;
-            var c = transform.position;
-            return Math.Abs(p.x - c.x) <= Math.Abs(size.x * s.x) / 2 && Math.Abs(p.y - c.y) <= Math.Abs(size.y * s.y) / 2;
+            Vector3 scale = transform.lossyScale;
+            Vector3 center = transform.position;
+            return Math.Abs(point.x - center.x) <= Math.Abs(size.x * scale.x) / 2
+                && Math.Abs(point.y - center.y) <= Math.Abs(size.y * scale.y) / 2;
         }
     }
 
     public struct LayerMask
     {
-        static readonly List<string> names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-        public int value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
+        private static readonly List<string> m_LayerNames = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
 
-        public static int NameToLayer(string name)
+        //游戏只把层号存进来，没有人读
+        public static implicit operator LayerMask(int layer)
         {
-            if (!names.Contains(name)) names.Add(name);
-            return names.IndexOf(name);
+            return new LayerMask();
+        }
+
+        public static int NameToLayer(string layerName)
+        {
+            if (!m_LayerNames.Contains(layerName))
+            {
+                m_LayerNames.Add(layerName);
+            }
+            return m_LayerNames.IndexOf(layerName);
         }
     }
 }

@@ -1,50 +1,67 @@
-// Stand-in for UnityEngine (the Unity engine): Camera (orthographic screen/world mapping), Renderer, SpriteRenderer, SpriteMask, Sprite, Texture2D, Animation, ParticleSystem (nothing is drawn)
+// Stand-in for UnityEngine (the Unity engine): Camera (orthographic screen/world mapping on a 720x1280 screen), Renderer, SpriteRenderer, SpriteMask, Sprite, Texture2D, Animation, ParticleSystem (nothing is drawn)
 namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
+        private const float SCREEN_WIDTH = 720;
+        private const float SCREEN_HEIGHT = 1280;
+
         public bool orthographic = true;
         public float orthographicSize = 6.4f;
         public float depth;
 
+        /// <summary>
+        /// 标了 MainCamera 的相机，没有就用最先创建的相机
+        /// </summary>
         public static Camera main
         {
             get
             {
-                Camera tagged = null, first = null;
-                foreach (var c in Engine.Scene<Camera>())
+                Camera tagged = null;
+                Camera first = null;
+                foreach (Camera camera in Engine.Scene<Camera>())
                 {
-                    if (c.isActiveAndEnabled && c.tag == "MainCamera" && (tagged is null || c.id < tagged.id)) tagged = c;
-                    if (first is null || c.id < first.id) first = c;
+                    if (camera.isActiveAndEnabled && camera.tag == "MainCamera" && (tagged is null || camera.id < tagged.id))
+                    {
+                        tagged = camera;
+                    }
+                    if (first is null || camera.id < first.id)
+                    {
+                        first = camera;
+                    }
                 }
                 return tagged ?? first;
             }
         }
 
-        float Unit => Screen.height / (2 * orthographicSize);
-
-        public Vector3 ScreenToWorldPoint(Vector3 p)
+        private float PixelsPerUnit
         {
-            var c = transform.position;
-            return new Vector3(c.x + (p.x - Screen.width / 2f) / Unit, c.y + (p.y - Screen.height / 2f) / Unit, c.z + p.z);
+            get { return SCREEN_HEIGHT / (2 * orthographicSize); }
         }
 
-        public Vector3 WorldToScreenPoint(Vector3 w)
+        public Vector3 ScreenToWorldPoint(Vector3 screenPoint)
         {
-            var c = transform.position;
-            return new Vector3((w.x - c.x) * Unit + Screen.width / 2f, (w.y - c.y) * Unit + Screen.height / 2f, w.z - c.z);
+            Vector3 cameraPos = transform.position;
+            return new Vector3(cameraPos.x + (screenPoint.x - SCREEN_WIDTH / 2f) / PixelsPerUnit,
+                cameraPos.y + (screenPoint.y - SCREEN_HEIGHT / 2f) / PixelsPerUnit, cameraPos.z + screenPoint.z);
+        }
+
+        public Vector3 WorldToScreenPoint(Vector3 worldPoint)
+        {
+            Vector3 cameraPos = transform.position;
+            return new Vector3((worldPoint.x - cameraPos.x) * PixelsPerUnit + SCREEN_WIDTH / 2f,
+                (worldPoint.y - cameraPos.y) * PixelsPerUnit + SCREEN_HEIGHT / 2f, worldPoint.z - cameraPos.z);
         }
     }
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public int sortingOrder;
     }
 
     public enum SpriteMaskInteraction
     {
-        None, VisibleInsideMask
+        VisibleInsideMask = 1
     }
 
     public class SpriteRenderer : Renderer
@@ -52,7 +69,8 @@ namespace UnityEngine
         public Sprite sprite;
         public Color color = Color.white;
         public SpriteMaskInteraction maskInteraction;
-        public bool flipX, flipY;
+        public bool flipX;
+        public bool flipY;
     }
 
     public class SpriteMask : Renderer
@@ -64,46 +82,74 @@ namespace UnityEngine
     {
         public Rect rect { get; private set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f) =>
-            new Sprite { name = texture.name, rect = rect };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        {
+            return new Sprite { name = texture.name, rect = rect };
+        }
     }
 
+    /// <summary>
+    /// 只记大小，像素没有人读
+    /// </summary>
     public class Texture2D : Object
     {
-        readonly Color[] pixels;
-
         public Texture2D(int width, int height)
         {
-            this.width = width; this.height = height;
-            pixels = new Color[width * height];
+            this.width = width;
+            this.height = height;
         }
 
         public int width { get; }
         public int height { get; }
-        public void SetPixel(int x, int y, Color color) => pixels[y * width + x] = color;
-        public void Apply() { }
+
+        public void SetPixel(int x, int y, Color color)
+        {
+        }
+
+        public void Apply()
+        {
+        }
     }
 
+    /// <summary>
+    /// 动画播一秒
+    /// </summary>
     public class Animation : Behaviour
     {
-        float end = -1;
+        private float m_EndTime = -1;
 
-        public bool isPlaying => Time.time < end;
+        public bool isPlaying
+        {
+            get { return Time.time < m_EndTime; }
+        }
 
         public bool Play()
         {
-            end = Time.time + 1;
+            m_EndTime = Time.time + 1;
             return true;
         }
 
-        public void Stop() => end = -1;
+        public void Stop()
+        {
+            m_EndTime = -1;
+        }
     }
 
+    /// <summary>
+    /// 特效播一秒
+    /// </summary>
     public class ParticleSystem : Component
     {
-        float end = -1;
+        private float m_EndTime = -1;
 
-        public bool isPlaying => Time.time < end;
-        public void Play() => end = Time.time + 1;
+        public bool isPlaying
+        {
+            get { return Time.time < m_EndTime; }
+        }
+
+        public void Play()
+        {
+            m_EndTime = Time.time + 1;
+        }
     }
 }

@@ -5,104 +5,262 @@ namespace UnityEngine
 {
     public class Transform : Component
     {
-        internal Transform p;
-        internal readonly List<Transform> kids = new List<Transform>();
-        internal Vector3 lp, ls = Vector3.one;
-        internal Quaternion lr = Quaternion.identity;
+        private Transform m_Parent;
+        private readonly List<Transform> m_Children = new List<Transform>();
+        private Vector3 m_LocalPosition;
+        private Vector3 m_LocalScale = Vector3.one;
+        internal Quaternion m_LocalRotation = Quaternion.identity;
 
         internal Transform()
         {
         }
 
-        public Vector3 localPosition { get => lp; set => lp = value; }
-        public Vector3 localScale { get => ls; set => ls = value; }
-        public Vector3 localEulerAngles { get => lr.eulerAngles; set => lr = Quaternion.Euler(value); }
-        public Transform parent { get => p; set => SetParent(value); }
-        public Transform root => p is null ? this : p.root;
-        public int childCount => kids.Count;
+        public Vector3 localPosition
+        {
+            get { return m_LocalPosition; }
+            set { m_LocalPosition = value; }
+        }
+
+        public Vector3 localScale
+        {
+            get { return m_LocalScale; }
+            set { m_LocalScale = value; }
+        }
+
+        public Vector3 localEulerAngles
+        {
+            get { return m_LocalRotation.eulerAngles; }
+            set { m_LocalRotation = Quaternion.Euler(value); }
+        }
+
+        public Transform parent
+        {
+            get { return m_Parent; }
+            set { SetParent(value); }
+        }
+
+        public Transform root
+        {
+            get
+            {
+                if (m_Parent is null)
+                {
+                    return this;
+                }
+                return m_Parent.root;
+            }
+        }
+
+        public int childCount
+        {
+            get { return m_Children.Count; }
+        }
 
         public Vector3 position
         {
-            get => p is null ? lp : p.TransformPoint(lp);
-            set => lp = p is null ? value : p.InverseTransformPoint(value);
+            get
+            {
+                if (m_Parent is null)
+                {
+                    return m_LocalPosition;
+                }
+                return m_Parent.TransformPoint(m_LocalPosition);
+            }
+            set
+            {
+                if (m_Parent is null)
+                {
+                    m_LocalPosition = value;
+                }
+                else
+                {
+                    m_LocalPosition = m_Parent.InverseTransformPoint(value);
+                }
+            }
         }
 
         public Quaternion rotation
         {
-            get => p is null ? lr : p.rotation * lr;
-            set => lr = p is null ? value : Quaternion.Inverse(p.rotation) * value;
+            get
+            {
+                if (m_Parent is null)
+                {
+                    return m_LocalRotation;
+                }
+                return m_Parent.rotation * m_LocalRotation;
+            }
+            set
+            {
+                if (m_Parent is null)
+                {
+                    m_LocalRotation = value;
+                }
+                else
+                {
+                    m_LocalRotation = Quaternion.Inverse(m_Parent.rotation) * value;
+                }
+            }
         }
 
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 lossyScale => p is null ? ls : Vector3.Scale(p.lossyScale, ls);
-
-        public Vector3 TransformPoint(Vector3 v)
+        public Vector3 eulerAngles
         {
-            v = lp + lr * Vector3.Scale(ls, v);
-            return p is null ? v : p.TransformPoint(v);
+            get { return rotation.eulerAngles; }
+            set { rotation = Quaternion.Euler(value); }
         }
 
-        public Vector3 InverseTransformPoint(Vector3 v)
+        public Vector3 lossyScale
         {
-            if (p is object) v = p.InverseTransformPoint(v);
-            v = Quaternion.Inverse(lr) * (v - lp);
-            return new Vector3(Div(v.x, ls.x), Div(v.y, ls.y), Div(v.z, ls.z));
+            get
+            {
+                if (m_Parent is null)
+                {
+                    return m_LocalScale;
+                }
+                return Scale(m_Parent.lossyScale, m_LocalScale);
+            }
         }
 
-        static float Div(float a, float b) => b == 0 ? 0 : a / b;
+        public Vector3 TransformPoint(Vector3 localPoint)
+        {
+            Vector3 point = m_LocalPosition + m_LocalRotation * Scale(m_LocalScale, localPoint);
+            if (m_Parent is null)
+            {
+                return point;
+            }
+            return m_Parent.TransformPoint(point);
+        }
 
-        public Transform GetChild(int index) => kids[index];
+        public Vector3 InverseTransformPoint(Vector3 worldPoint)
+        {
+            Vector3 point = worldPoint;
+            if (m_Parent is object)
+            {
+                point = m_Parent.InverseTransformPoint(point);
+            }
+            point = Quaternion.Inverse(m_LocalRotation) * (point - m_LocalPosition);
+            return new Vector3(Divide(point.x, m_LocalScale.x), Divide(point.y, m_LocalScale.y), Divide(point.z, m_LocalScale.z));
+        }
+
+        private static Vector3 Scale(Vector3 first, Vector3 second)
+        {
+            return new Vector3(first.x * second.x, first.y * second.y, first.z * second.z);
+        }
+
+        //缩放为 0 时当作 0，不出无穷大
+        private static float Divide(float dividend, float divisor)
+        {
+            if (divisor == 0)
+            {
+                return 0;
+            }
+            return dividend / divisor;
+        }
+
+        public Transform GetChild(int index)
+        {
+            return m_Children[index];
+        }
 
         public Transform Find(string path)
         {
-            var t = this;
-            foreach (var n in path.Split('/'))
+            Transform found = this;
+            foreach (string childName in path.Split('/'))
             {
-                t = t.kids.Find(k => k.go.name == n);
-                if (t is null) return null;
+                found = found.m_Children.Find(child => child.go.name == childName);
+                if (found is null)
+                {
+                    return null;
+                }
             }
-            return t;
+            return found;
         }
 
-        public void SetParent(Transform parent) => SetParent(parent, true);
+        public void SetParent(Transform parent)
+        {
+            SetParent(parent, true);
+        }
 
+        /// <summary>
+        /// 换父节点；激活状态因此改变时发 OnEnable/OnDisable
+        /// </summary>
         public void SetParent(Transform parent, bool worldPositionStays)
         {
-            if (ReferenceEquals(parent, p)) return;
-            var wp = position; var wr = rotation; var ws = lossyScale;
-            bool was = go.activeInHierarchy;
+            if (ReferenceEquals(parent, m_Parent))
+            {
+                return;
+            }
+            Vector3 worldPosition = position;
+            Quaternion worldRotation = rotation;
+            Vector3 worldScale = lossyScale;
+            bool wasActive = go.activeInHierarchy;
             Detach();
             Attach(parent);
             if (worldPositionStays)
             {
-                position = wp; rotation = wr;
-                if (p is object) { var s = p.lossyScale; ls = new Vector3(Div(ws.x, s.x), Div(ws.y, s.y), Div(ws.z, s.z)); }
-                else ls = ws;
+                position = worldPosition;
+                rotation = worldRotation;
+                if (m_Parent is object)
+                {
+                    Vector3 parentScale = m_Parent.lossyScale;
+                    m_LocalScale = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
+                }
+                else
+                {
+                    m_LocalScale = worldScale;
+                }
             }
-            if (!go.scene || go.dead) return;
-            bool now = go.activeInHierarchy;
-            if (now && !was) go.Activate();
-            else if (was && !now) go.Deactivate();
+            if (!go.scene || go.dead)
+            {
+                return;
+            }
+            bool isActive = go.activeInHierarchy;
+            if (isActive && !wasActive)
+            {
+                go.Activate();
+            }
+            else if (wasActive && !isActive)
+            {
+                go.Deactivate();
+            }
         }
 
         internal void Attach(Transform parent)
         {
-            p = parent;
-            if (parent is object) parent.kids.Add(this);
-            else if (go.scene) Engine.Roots.Add(go);
+            m_Parent = parent;
+            if (parent is object)
+            {
+                parent.m_Children.Add(this);
+            }
+            else if (go.scene)
+            {
+                Engine.Roots.Add(go);
+            }
         }
 
         internal void Detach()
         {
-            if (p is object) p.kids.Remove(this);
-            else Engine.Roots.Remove(go);
-            p = null;
+            if (m_Parent is object)
+            {
+                m_Parent.m_Children.Remove(this);
+            }
+            else
+            {
+                Engine.Roots.Remove(go);
+            }
+            m_Parent = null;
         }
 
         public void SetAsLastSibling()
         {
-            if (p is object) { p.kids.Remove(this); p.kids.Add(this); }
-            else if (Engine.Roots.Remove(go)) Engine.Roots.Add(go);
+            if (m_Parent is object)
+            {
+                m_Parent.m_Children.Remove(this);
+                m_Parent.m_Children.Add(this);
+            }
+            else if (Engine.Roots.Remove(go))
+            {
+                Engine.Roots.Add(go);
+            }
         }
     }
 
@@ -111,15 +269,31 @@ namespace UnityEngine
         public Vector2 sizeDelta;
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+        public Rect rect
+        {
+            get { return new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y); }
+        }
 
         public Vector2 anchoredPosition
         {
-            get => (Vector2)lp - Anchor();
-            set { var a = Anchor(); lp = new Vector3(value.x + a.x, value.y + a.y, lp.z); }
+            get { return (Vector2)localPosition - Anchor(); }
+            set
+            {
+                Vector2 anchor = Anchor();
+                localPosition = new Vector3(value.x + anchor.x, value.y + anchor.y, localPosition.z);
+            }
         }
 
-        Vector2 Anchor() => p is RectTransform r ? r.rect.center : Vector2.zero;
+        //锚点取父节点矩形的中心
+        private Vector2 Anchor()
+        {
+            RectTransform parentRect = parent as RectTransform;
+            if (parentRect is null)
+            {
+                return Vector2.zero;
+            }
+            return parentRect.rect.center;
+        }
     }
 
     public static class RectTransformUtility
