@@ -22,6 +22,12 @@ namespace FruitGarden.Tests
         {
             using Game game = Play(1);
             LevelData file = JsonConvert.DeserializeObject<LevelData>(Resources.Load<TextAsset>("Levels/1").text);
+            //过关至少得 60 × 步数分：一星高过它，过关页就没有按钮
+            for (int level = 1; level <= InitScript.MaxLevel; level++)
+            {
+                LevelData each = JsonConvert.DeserializeObject<LevelData>(Resources.Load<TextAsset>("Levels/" + level).text);
+                Assert.InRange(each.star1, 0, 60 * each.moves);
+            }
             string screen = game.Run("show");
             Assert.All(LM.GetAllSquares(), s => Assert.Contains($"sprite fruit_{file.middleItems[s.row * 7 + s.col].color} {Pos(s.row, s.col)}", screen));
             Assert.Contains("page GuidePage", screen);
