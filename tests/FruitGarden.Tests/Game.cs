@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using FruitGarden.Host;
 using LuaFramework;
+using Newtonsoft.Json;
 using UnityEngine;
 using Xunit;
 
@@ -48,12 +49,20 @@ namespace FruitGarden.Tests
             return output.ToString();
         }
 
-        /// <summary>从主页点进第一组的第 level 关（进度设为 level），关掉礼包，等到可以操作</summary>
-        public Game Start(int level, int seed = 5)
+        /// <summary>从主页点进第一组的第 level 关（进度设为 level；给了 change 就改这一关的数据），关掉礼包，等到可以操作</summary>
+        public Game Start(int level, int seed = 5, Action<LevelData> change = null)
         {
             UnityEngine.Random.InitState(seed);
             PlayerPrefs.SetInt(InitScript.CURRENT_LEVEL, level);
-            Run("wait 1", "click " + UI + "HomePage/Button-play", "click " + Groups + "Group1/Level", "click " + Level(level), "click " + UI + "GiftPage/Frame/Button-Close");
+            Run("wait 1", "click " + UI + "HomePage/Button-play", "click " + Groups + "Group1/Level", "click " + Level(level));
+            if (change != null)
+            {
+                LevelData data = JsonConvert.DeserializeObject<LevelData>(Resources.Load<TextAsset>("Levels/" + level).text);
+                data.level = level;
+                change(data);
+                AppFacade.Instance.SendMessageCommand("READY_START_GAME", new LevelInfo(level, data));
+            }
+            Run("click " + UI + "GiftPage/Frame/Button-Close");
             Settle();
             return this;
         }

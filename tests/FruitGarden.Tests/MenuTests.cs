@@ -17,8 +17,8 @@ namespace FruitGarden.Tests
         {
             using Game game = new Game();
             Assert.StartsWith("page HomePage", game.Run("wait 2", "show"));
-            Assert.Equal(new[] { 1, AppConst.CoinCount, AppConst.Prop1Count, AppConst.Prop2Count, AppConst.Prop3Count },
-                new[] { InitScript.GetCurrentLevel(), InitScript.GetCoinsCount() }.Concat(new[] { PropType.HAMMER, PropType.CROSS, PropType.COLORFUL }.Select(p => PlayerPrefs.GetInt(p + "count", -1))));
+            Assert.Equal(new[] { 1, 0, 0, AppConst.CoinCount, AppConst.Prop1Count, AppConst.Prop2Count, AppConst.Prop3Count },
+                new[] { InitScript.GetCurrentLevel(), InitScript.GetStarCount(1), InitScript.GetScore(1), InitScript.GetCoinsCount() }.Concat(new[] { PropType.HAMMER, PropType.CROSS, PropType.COLORFUL }.Select(p => PlayerPrefs.GetInt(p + "count", -1))));
             Assert.Equal(0, game.Errors);
         }
 

@@ -39,6 +39,22 @@ namespace FruitGarden.Tests
             Assert.Equal("19", game.Hud("MoveText"));
             Assert.Same(fall, Sq(4, 1).MiddleItem);
             Assert.All(LM.GetAllSquares(), s => Assert.NotNull(s.MiddleItem));
+            Assert.NotSame(Resources.Load<GameObject>("Prefabs/Items/MatchItem"), ItemFactory.Instance.GenRandomMatchItem().gameObject);
+            Assert.Equal(0, game.Errors);
+        }
+
+        /// <summary>关卡数据里路为 null、生长格有空项：照样开局、补满、能走</summary>
+        [Fact]
+        public void LevelWithoutRoadsAndAnEmptyGeneratorEntryPlays()
+        {
+            using Game game = new Game().Start(2, change: data =>
+            {
+                data.roadList = null;
+                data.genSquareList = new List<GenSquareData> { null };
+            });
+            game.Swap(FindMove());
+            Assert.Equal("21", game.Hud("MoveText"));
+            Assert.All(LM.GetAllSquares(), s => Assert.NotNull(s.MiddleItem));
             Assert.Equal(0, game.Errors);
         }
 
@@ -136,6 +152,12 @@ namespace FruitGarden.Tests
             game.Until(() => (shook |= Camera.main.transform.position != cam) && LM.GameState == GameState.PLAYING);
             Assert.Equal(cam, Camera.main.transform.position);
             Assert.All(sudoku, i => Assert.True(i == null));
+
+            //没有回调的彩球飞行也要放开棋盘
+            EffectManager.Instance.PlayColorfulEffect(Sq(0, 0), new List<Square> { Sq(7, 7) });
+            Paint(Calm);
+            Put(7, 0, 0, 1); Put(7, 1, 0, 1); Put(6, 2, 0, 1);
+            game.Swap(6, 2, 7, 2);
             Assert.Equal(0, game.Errors);
         }
 
@@ -237,6 +259,26 @@ namespace FruitGarden.Tests
             Assert.Contains(Level(2) + ": 2 [" + string.Join(" ", Enumerable.Repeat("star", stars)) + "]\n", screen);
             Assert.Contains(Level(3) + ": 3\n", screen);
             Assert.Contains(Level(4) + ": 4 [level_lock] (disabled)", screen);
+            Assert.Equal(0, game.Errors);
+        }
+
+        /// <summary>过关收尾时只剩障碍和彩球：彩球自己炸掉，照样过关</summary>
+        [Fact]
+        public void WinWithOnlyAColourBallAndObstaclesLeft()
+        {
+            using Game game = Play(2);
+            foreach (Square s in LM.GetAllSquares())
+            {
+                Put(s.row, s.col, 3, 0);
+            }
+            Put(7, 0, 0, 1); Put(7, 1, 0, 1); Put(6, 2, 0, 1);
+            Put(6, 0, 0, 2); Put(6, 1, 0, 2); Put(7, 2, 0, 2);
+            Item ball = Put(0, 0, 8, 0);
+            LM.gameData.targetCount = new List<int> { 3, 3 };
+            LM.data.star1 = 1;
+            game.Run(Tap(6, 2), Tap(7, 2));
+            game.Until(() => game.Run("show").Contains("GameWinPage/Frame/Button-close"));
+            Assert.True(ball == null);
             Assert.Equal(0, game.Errors);
         }
 

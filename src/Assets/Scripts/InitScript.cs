@@ -52,8 +52,8 @@ public static class InitScript
         {
             //第一次启动游戏
             PlayerPrefs.SetInt(FIRST_LAUNCH, 1);
-            PlayerPrefs.SetInt(STAR_COUNT + CurrentLevel, 0);
-            PlayerPrefs.SetInt(SCORE + CurrentLevel, 0);
+            PlayerPrefs.SetInt(STAR_COUNT + 1, 0);
+            PlayerPrefs.SetInt(SCORE + 1, 0);
             PlayerPrefs.SetInt(CURRENT_LEVEL, 1);
 
             PlayerPrefs.SetInt(COINS, AppConst.CoinCount);

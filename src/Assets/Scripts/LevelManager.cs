@@ -415,6 +415,10 @@ namespace FruitGarden
 
         private void UpdateRoad()
         {
+            if (data.roadList == null) {
+                return;
+            }
+
             for (int i = 0; i < data.roadList.Count; i++) {
                 List<OutItemData> list = data.roadList[i];
                 if (list.Count < 2) {
@@ -1130,6 +1134,9 @@ namespace FruitGarden
 
         private void AdjustLevelData()
         {
+            if (data.genSquareList != null) {
+                data.genSquareList.RemoveAll(info => info == null);
+            }
             if (data.genSquareList == null || data.genSquareList.Count == 0) {
                 if (data.genSquareList == null) {
                     data.genSquareList = new List<GenSquareData>();
@@ -3007,7 +3014,7 @@ namespace FruitGarden
                                         if (destory.MiddleItem.baseData.id == 8) {
                                             List<Item> items = GetAllMatchItem();
                                             int random = UnityEngine.Random.Range(0, items.Count);
-                                            destory.OnInternalCrash(CrashType.NONE, items[random]);
+                                            destory.OnInternalCrash(CrashType.NONE, items.Count > 0 ? items[random] : null);
                                         }
                                         else {
                                             destory.OnInternalCrash(CrashType.NONE, null);

@@ -293,7 +293,7 @@ namespace FruitGarden
             GameObject prefab = null;
             if (prefabMap.TryGetValue(mid, out prefab))
             {
-                MatchItem item = prefab.GetComponent<MatchItem>();
+                MatchItem item = Instantiate(prefab).GetComponent<MatchItem>();
                 item.color = color;
                 item.kinds = kind;
                 item.life = 1;

@@ -102,7 +102,7 @@ namespace FruitGarden
             {
                 num = Mathf.FloorToInt(remain / (float)colorLimit);
             }
-            int remainNum = remain % colorLimit;
+            int remainNum = remain % (amount > 0 ? amount : colorLimit);
             //色块随机
             for (int i = 0; i < colorLimit; i++)
             {
@@ -118,7 +118,7 @@ namespace FruitGarden
 
             if (remainNum > 0)
             {
-                for (int j = 0; j < colorLimit; j++)
+                for (int j = 0; j < remainNum; j++)
                 {
                     probabilityMap.Add(itemDatas[j]);
                 }

@@ -32,6 +32,7 @@ namespace FruitGarden
                     {
                         int index = Random.Range(0, allBasicItems.Count);
                         Square newSquare = allBasicItems[index].square;
+                        allBasicItems.RemoveAt(index);
                         Item newItem = ItemFactory.Instance.CreateItem(new BaseItemData(0, 5, 1));
                         newItem.SetOrder(20);
                         LevelManager.Instance.SetTweenFlag(true);

@@ -214,7 +214,7 @@ namespace FruitGarden
                 this.tweening = true;
                 this.transform.DOScale(originalScale * 1.25f, 0.3f).SetEase(Ease.OutExpo).OnComplete(delegate
                 {
-                    this.tweening = false;
+                    callback();
                     this.transform.DOScale(originalScale, 0.51f).SetEase(Ease.OutExpo);
                 });
                 this.transform.DORotate(Vector3.forward * -25f, 0.3f).SetEase(Ease.OutExpo).OnComplete(delegate ()

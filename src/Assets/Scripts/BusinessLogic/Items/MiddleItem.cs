@@ -300,15 +300,15 @@ namespace FruitGarden
                 squareList = _fallPath;
             }
 
-            if (_fallPath.Count <= 0)
+            if (squareList.Count <= 0)
             {
                 return;
             }
 
             Sequence tweenSeq = DOTween.Sequence();
-            for (int i = 0; i < _fallPath.Count; i++)
+            for (int i = 0; i < squareList.Count; i++)
             {
-                FallInfo info = _fallPath[i];
+                FallInfo info = squareList[i];
 
                 if (info.IsDoor && i == 0)
                 {
@@ -323,9 +323,9 @@ namespace FruitGarden
                 }
 
                 Tweener tweener = transform.DOMove(info.Target.transform.position, speed);
-                if (i + 1 < _fallPath.Count)
+                if (i + 1 < squareList.Count)
                 {
-                    FallInfo nextInfo = _fallPath[i + 1];
+                    FallInfo nextInfo = squareList[i + 1];
                     if (nextInfo.IsDoor)
                     {
                         tweener.OnComplete(() =>
@@ -351,7 +351,7 @@ namespace FruitGarden
             m_OnBeginFall.Invoke(this);
             if (newGen)
             {
-                tweenSeq.PrependInterval(0.07f * (_fallPath[0].Step + 1));
+                tweenSeq.PrependInterval(0.07f * (squareList[0].Step + 1));
                 newGen = false;
             }
 

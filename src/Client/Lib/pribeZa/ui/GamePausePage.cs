@@ -132,6 +132,7 @@ namespace PribeZa.UI
 
         private void OnRetryClick()
         {
+            tweenFinish = false;
             GlobalDelegate.OnButtonClick();
             GlobalDelegate.OnPageHide(this);
             currentFrame.anchoredPosition = originPoint;
@@ -145,6 +146,7 @@ namespace PribeZa.UI
         //回到主菜单
         private void OnMenuClick()
         {
+            tweenFinish = false;
             GlobalDelegate.OnButtonClick();
             GlobalDelegate.OnPageHide(this);
             currentFrame.anchoredPosition = originPoint;

@@ -438,10 +438,10 @@ public class EffectManager : Manager
             {
                 ObjPoolManager.Release(EffectName.COLORFUL_FLY, flyGolist[i]);
             }
+            FruitGarden.LevelManager.Instance.SetTweenFlag(false);
+            AppFacade.Instance.GetManager<SoundManager>("SoundManager").Play("Sounds/sound_clear_egg", Vector3.zero, 1f, true);
             if (callback != null)
             {
-                FruitGarden.LevelManager.Instance.SetTweenFlag(false);
-                AppFacade.Instance.GetManager<SoundManager>("SoundManager").Play("Sounds/sound_clear_egg", Vector3.zero, 1f, true);
                 callback();
             }
         });
