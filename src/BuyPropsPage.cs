@@ -172,7 +172,7 @@ public class BuyPropsPage : TTUIPage
 
     public override void Hide()
     {
-        LevelManager.Instance.ResatrtGame();
+        LevelManager.Instance.ResumeGame();
         base.Hide();
     }
 }

@@ -43,8 +43,8 @@ public class EffectManager : Manager
     //===============合成后的爆炸特效============
     GameObject stripePrefab;
     GameObject bombPrefab;
-    GameObject wrapGatePrefab;
-    GameObject samePrafab;
+    GameObject warpGatePrefab;
+    GameObject samePrefab;
     GameObject sameFlyPrefab;
     GameObject lihePrefab;
 
@@ -54,7 +54,7 @@ public class EffectManager : Manager
     /// </summary>
      Dictionary<int, GameObjectPool[]> gameObjectPoolMap = new Dictionary<int, GameObjectPool[]>();
 
-    GameObject moveBounsPrefab;  //移动奖励字体
+    GameObject moveBonusPrefab;  //移动奖励字体
     GameObject popScorePrefab;
     GameObject fireworksPrefab;  //焰火 
 
@@ -108,7 +108,7 @@ public class EffectManager : Manager
 
         for (int i = 0; i < ComboWordPrefab.Length; i++)
         {
-            ComboWordPrefab[i] = Resources.Load<GameObject>("Prefabs/" + EffectName.COMBO_WROD + (i + 1));
+            ComboWordPrefab[i] = Resources.Load<GameObject>("Prefabs/" + EffectName.COMBO_WORD + (i + 1));
         }
 
         for (int i = 0; i < bubblePrefab.Length; i++)
@@ -120,12 +120,12 @@ public class EffectManager : Manager
         stripePrefab = Resources.Load<GameObject>("Prefabs/Particle/StripesEffect");
         popScorePrefab = Resources.Load<GameObject>("Prefabs/PopScore");
         bombPrefab = Resources.Load<GameObject>(effectPath + EffectName.BOMB);
-        wrapGatePrefab = Resources.Load<GameObject>(effectPath + EffectName.WARP_GATE);
-        samePrafab = Resources.Load<GameObject>(effectPath + EffectName.COLORFUL);
+        warpGatePrefab = Resources.Load<GameObject>(effectPath + EffectName.WARP_GATE);
+        samePrefab = Resources.Load<GameObject>(effectPath + EffectName.COLORFUL);
         sameFlyPrefab = Resources.Load<GameObject>(effectPath + EffectName.COLORFUL_FLY);
         lihePrefab = Resources.Load<GameObject>(effectPath + EffectName.GIFT_BOMB);
         NoMatchPrefab = Resources.Load<GameObject>("Prefabs/" + EffectName.NO_MATCHES);
-        moveBounsPrefab = Resources.Load<GameObject>("Prefabs/" + EffectName.MOVE_BONUS);
+        moveBonusPrefab = Resources.Load<GameObject>("Prefabs/" + EffectName.MOVE_BONUS);
         fireworksPrefab = Resources.Load<GameObject>(effectPath + EffectName.FireWorks);
 
         m_Releaselist = new List<EffectInfo>();
@@ -178,8 +178,8 @@ public class EffectManager : Manager
         ObjPoolManager.CreatePool("PopScore", 0, 3 * 3 * 9, popScorePrefab);
         ObjPoolManager.CreatePool(SynthetisePrefab.name, 0, 3 * 3 * 9, SynthetisePrefab);
         ObjPoolManager.CreatePool(bombPrefab.name, 0, 3 * 3 * 9, bombPrefab);
-        ObjPoolManager.CreatePool(wrapGatePrefab.name, 0, 3 * 3 * 9, wrapGatePrefab);
-        ObjPoolManager.CreatePool(samePrafab.name, 0, 3 * 3 * 9, samePrafab);
+        ObjPoolManager.CreatePool(warpGatePrefab.name, 0, 3 * 3 * 9, warpGatePrefab);
+        ObjPoolManager.CreatePool(samePrefab.name, 0, 3 * 3 * 9, samePrefab);
         ObjPoolManager.CreatePool(sameFlyPrefab.name, 0, 3 * 3 * 9, sameFlyPrefab);
         ObjPoolManager.CreatePool(lihePrefab.name, 0, 3 * 3 * 9, lihePrefab);
         ObjPoolManager.CreatePool(fireworksPrefab.name, 0, 5, fireworksPrefab);
@@ -339,7 +339,7 @@ public class EffectManager : Manager
     /// <summary>
     ///Transfrom 播放粒子特效（跟随动画）
     /// </summary>
-    public void AddParticelAtTrans(string effectname, Transform parent)
+    public void AddParticleAtTrans(string effectname, Transform parent)
     {
         GameObject go = ObjPoolManager.Get(effectname);
         if (go != null && parent != null)
@@ -530,7 +530,7 @@ public class EffectManager : Manager
     public void PopPraiseWord(string effectName, int type = 0, Action callback = null)
     {
         //处理连击
-        if (EffectName.COMBO_WROD == effectName)
+        if (EffectName.COMBO_WORD == effectName)
         {
             GameObject goCombo = GameObject.Instantiate(ComboWordPrefab[type], TTUIRoot.Instance.wordRoot);
             goCombo.transform.localScale = Vector3.zero;
@@ -576,7 +576,7 @@ public class EffectManager : Manager
         else if (effectName == EffectName.MOVE_BONUS)
         {
             FruitGarden.LevelManager.Instance.GameState = FruitGarden.GameState.NONE;
-            GameObject goCombo = GameObject.Instantiate(moveBounsPrefab, TTUIRoot.Instance.wordRoot);
+            GameObject goCombo = GameObject.Instantiate(moveBonusPrefab, TTUIRoot.Instance.wordRoot);
             goCombo.transform.localScale = Vector3.zero;
             goCombo.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, 100);
 

@@ -390,8 +390,8 @@ namespace FruitGarden
 
         protected void OnEnable()
         {
-            Square.OnSquareInterCrash.AddListener(OnSquareInterCruash);
-            Square.OnSquareExterCrash.AddListener(OnSquareExterCruash);
+            Square.OnSquareInterCrash.AddListener(OnSquareInterCrash);
+            Square.OnSquareExterCrash.AddListener(OnSquareExterCrash);
         }
 
         protected void Start()
@@ -699,19 +699,19 @@ namespace FruitGarden
         {
             if (!m_IsWin && !m_IsLose) {
                 if (gameData.matchCombo == 3) {
-                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WROD, 0);
+                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WORD, 0);
                     SoundMgr.Play("Sounds/word/word_good1", Vector3.zero, 1.0f);
                 }
                 else if (gameData.matchCombo == 4) {
-                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WROD, 1);
+                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WORD, 1);
                     SoundMgr.Play("Sounds/word/word_good2", Vector3.zero, 1.0f);
                 }
                 else if (gameData.matchCombo == 5) {
-                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WROD, 2);
+                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WORD, 2);
                     SoundMgr.Play("Sounds/word/word_good3", Vector3.zero, 1.0f);
                 }
                 else if (gameData.matchCombo >= 6) {
-                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WROD, 3);
+                    EffectManager.Instance.PopPraiseWord(EffectName.COMBO_WORD, 3);
                     SoundMgr.Play("Sounds/word/word_good4", Vector3.zero, 1.0f);
                 }
             }
@@ -1214,7 +1214,7 @@ namespace FruitGarden
             m_IsPause = true;
         }
 
-        public void ResatrtGame()
+        public void ResumeGame()
         {
             m_IsPause = false;
         }
@@ -2747,8 +2747,8 @@ namespace FruitGarden
 
         protected void OnDisable()
         {
-            Square.OnSquareInterCrash.RemoveListener(OnSquareInterCruash);
-            Square.OnSquareExterCrash.RemoveListener(OnSquareExterCruash);
+            Square.OnSquareInterCrash.RemoveListener(OnSquareInterCrash);
+            Square.OnSquareExterCrash.RemoveListener(OnSquareExterCrash);
         }
 
         protected void OnDestroy()
@@ -3107,14 +3107,14 @@ namespace FruitGarden
             EffectManager.Instance.PopText(score.ToString(), item.transform.position);
         }
 
-        private void OnSquareInterCruash(Square square, int score, CrashType type)
+        private void OnSquareInterCrash(Square square, int score, CrashType type)
         {
             gameData.totalScore += score;
             EffectManager.Instance.PopText(score.ToString(), square.transform.position);
             AppFacade.Instance.SendMessageCommand("UPDATE_SCORE");
         }
 
-        private void OnSquareExterCruash(Square square, int score, CrashType type)
+        private void OnSquareExterCrash(Square square, int score, CrashType type)
         {
             gameData.totalScore += score;
             EffectManager.Instance.PopText(score.ToString(), square.transform.position);

@@ -114,7 +114,7 @@ namespace PribeZa.UI
         {
             m_SDKMgr.CallAndroid(new FruitGarden.MsgInfo(FruitGarden.MsgInfo.Command.HIDE_AD, null));
             base.Hide();
-            FruitGarden.LevelManager.Instance.ResatrtGame();
+            FruitGarden.LevelManager.Instance.ResumeGame();
         }
 
         private void OnRestartClick()

@@ -89,7 +89,7 @@ namespace PribeZa.UI
             Root = transform.Find("Root").transform;
             canvasRect = TTUIRoot.Instance.Canvas.transform as RectTransform;
             btn_pause = transform.Find("ScoreBoard/Button-Pause").GetComponent<Button>();
-            btn_pause.onClick.AddListener(OnPuaseClick);
+            btn_pause.onClick.AddListener(OnPauseClick);
 
 
             btn_hammer = transform.Find("Banner/Button-hammer").GetComponent<Button>();
@@ -300,7 +300,7 @@ namespace PribeZa.UI
                     {
                         if (!LevelManager.Instance.IsPause())
                         {
-                            OnPuaseClick();
+                            OnPauseClick();
                         }
                     }
                     break;
@@ -438,7 +438,7 @@ namespace PribeZa.UI
             base.Hide();
         }
 
-        void OnPuaseClick()
+        void OnPauseClick()
         {
             if (!LevelManager.Instance.CanShowUI() || usingProp == true) return;
             GlobalDelegate.OnButtonClick();

@@ -91,13 +91,13 @@ namespace PribeZa.UI
 
 			button_retry.onClick.AddListener(OnRetryClick);
 
-			button_close.onClick.AddListener(OnColseClick);
+			button_close.onClick.AddListener(OnCloseClick);
 
 			button_next_adv.onClick.AddListener(OnNextClick);
 
 			button_retry_adv.onClick.AddListener(OnRetryClick);
 
-			button_close_adv.onClick.AddListener(OnColseClick);
+			button_close_adv.onClick.AddListener(OnCloseClick);
 
 			scoreText = transform.Find("Frame/ScoreText").GetComponent<Text>();
 		}
@@ -333,7 +333,7 @@ namespace PribeZa.UI
 			});
 		}
 
-		void OnColseClick()
+		void OnCloseClick()
 		{
 			GlobalDelegate.OnPageHide.Invoke(this);
 			GlobalDelegate.OnButtonClick();

@@ -83,10 +83,10 @@ namespace FruitGarden
                     }
                 }
             }
-            CreateDeafultData(total);
+            CreateDefaultData(total);
         }
 
-        private void CreateDeafultData(int remain)
+        private void CreateDefaultData(int remain)
         {
             if (genList == null)
             {

@@ -35,7 +35,7 @@ namespace FruitGarden
         /// <summary>
         /// 连击提示字体
         /// </summary>
-        public static string COMBO_WROD = "combo_word";
+        public static string COMBO_WORD = "combo_word";
         /// <summary>
         /// 移动奖励文字
         /// </summary>

@@ -207,7 +207,7 @@ namespace FruitGarden
                 this.tweening = true;
                 LevelManager.Instance.GameState = GameState.TWEENING;
                 this.transform.DOShakeScale(0.3f, 0.2f, 10, 90, true).OnComplete(callback);
-                EffectManager.Instance.AddParticelAtTrans(EffectName.SYNTHETISE, transform);
+                EffectManager.Instance.AddParticleAtTrans(EffectName.SYNTHETISE, transform);
             }
             else if (animName == "ChangeToStripe")
             {
@@ -227,7 +227,7 @@ namespace FruitGarden
                 this.tweening = true;
                 LevelManager.Instance.GameState = GameState.TWEENING;
                 this.transform.DOShakeScale(1f, 0.2f, 10, 90, true).OnComplete(callback);
-                EffectManager.Instance.AddParticelAtTrans(EffectName.SYNTHETISE, transform);
+                EffectManager.Instance.AddParticleAtTrans(EffectName.SYNTHETISE, transform);
             }
             else if (animName == "ChangeToVirus")
             {
