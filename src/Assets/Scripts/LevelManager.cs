@@ -20,7 +20,7 @@ namespace FruitGarden
                     lock (lockObject) {
                         if (_instance == null) {
                             GameObject prefab = Resources.Load<GameObject>("Prefabs/Level");
-                            GameObject go = Instantiate(prefab) as GameObject;
+                            GameObject go = Instantiate(prefab);
                             go.name = "Level";
                             if (go == null) {
                                 return null;
@@ -359,10 +359,10 @@ namespace FruitGarden
             InitScript.LevelComplete(completedata);
 
             if (!hasFirstLose) {
-                SDKData data1 = new SDKData();
-                data1.ID = 30;
-                data1.intValue = data.level;
-                AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallAndroid(new MsgInfo(30, data1));
+                SDKData sdkData = new SDKData();
+                sdkData.ID = 30;
+                sdkData.intValue = data.level;
+                AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallAndroid(new MsgInfo(30, sdkData));
             }
             // 显示面板
             TTUIPage.ShowPage<GameWinPage>();
@@ -376,10 +376,10 @@ namespace FruitGarden
             if (!hasFirstLose) {
                 Debug.Log("Do Game Failed");
                 hasFirstLose = true;
-                SDKData data1 = new SDKData();
-                data1.ID = 29;
-                data1.intValue = data.level;
-                AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallAndroid(new MsgInfo(29, data1));
+                SDKData sdkData = new SDKData();
+                sdkData.ID = 29;
+                sdkData.intValue = data.level;
+                AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallAndroid(new MsgInfo(29, sdkData));
             }
         }
 
@@ -760,10 +760,10 @@ namespace FruitGarden
         {
             // 给Android设置第几次打开某一关
             {
-                SDKData data = new SDKData();
-                data.ID = 28;
-                data.intValue = levelData.level;
-                AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallAndroid(new MsgInfo(28, data));
+                SDKData sdkData = new SDKData();
+                sdkData.ID = 28;
+                sdkData.intValue = levelData.level;
+                AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallAndroid(new MsgInfo(28, sdkData));
             }
 
             // 加载背景音乐
@@ -786,8 +786,8 @@ namespace FruitGarden
             LevelGuideManager.Instance.Init(data.guideDataList);
 
             Vector3 localStartPos = startPos.localPosition;
-            localStartPos.x -= (0.512f * (data.maxCols / 2.0f));
-            localStartPos.y += (0.512f * (data.maxRows / 2.0f));
+            localStartPos.x -= (Square.SIZE * (data.maxCols / 2.0f));
+            localStartPos.y += (Square.SIZE * (data.maxRows / 2.0f));
 
             _squareArray = new Square[data.maxRows, data.maxCols];
             _createrList = new List<Square>();
@@ -819,12 +819,10 @@ namespace FruitGarden
                             // 防止开局直接三消
                             if (data.middleItems[index].id == 0 && colorcache == -1) {
                                 int k = 0;
-                                Item item_v = null;
                                 while (square.FindMatchAround(FindSeparating.NONE).Count > 2 && k < data.colorLimit) {
                                     data.middleItems[index].color = k;
-                                    item_v = ItemFactory.Instance.CreateItem(new BaseItemData(0, k));
-                                    square.AddItem(item_v);
-                                    item = item_v;
+                                    item = ItemFactory.Instance.CreateItem(new BaseItemData(0, k));
+                                    square.AddItem(item);
                                     k++;
                                 }
                             }
@@ -896,23 +894,23 @@ namespace FruitGarden
 
                 List<Item> fruitAll = GetAllItemByID(0);
                 if (fruitAll.Count > 0) {
-                    int ramdom = UnityEngine.Random.Range(0, fruitAll.Count);
-                    if (fruitAll[ramdom] != null) {
-                        target = fruitAll[ramdom].square;
+                    int random = UnityEngine.Random.Range(0, fruitAll.Count);
+                    if (fruitAll[random] != null) {
+                        target = fruitAll[random].square;
                     }
                 }
 
                 if (target == null) {
                     fruitAll = GetAllItemByID(15);
                     if (fruitAll.Count > 0) {
-                        int ramdom = UnityEngine.Random.Range(0, fruitAll.Count);
-                        if (fruitAll[ramdom] != null) {
-                            target = fruitAll[ramdom].square;
+                        int random = UnityEngine.Random.Range(0, fruitAll.Count);
+                        if (fruitAll[random] != null) {
+                            target = fruitAll[random].square;
                         }
                     }
                 }
 
-                if (target != null && GiftData.id != 8) {
+                if (target != null && GiftData.id != (int)ItemType.DAZZLE) {
                     GiftData.color = target.MiddleItem.color;
                 }
 
@@ -977,13 +975,13 @@ namespace FruitGarden
             if (data.doorList != null) {
                 for (int i = 0; i < data.doorList.Count; i++) {
                     RelationData info = data.doorList[i];
-                    Square one = GetSquare(info.beginRow, info.beginCol);
-                    Square two = GetSquare(info.endRow, info.endCol);
-                    if (one != null && two != null) {
-                        SetAsDoor(one, 0);
-                        SetAsDoor(two, 1);
-                        doorMap[one.row, one.col] = info;
-                        doorMap2[two.row, two.col] = info;
+                    Square beginSquare = GetSquare(info.beginRow, info.beginCol);
+                    Square endSquare = GetSquare(info.endRow, info.endCol);
+                    if (beginSquare != null && endSquare != null) {
+                        SetAsDoor(beginSquare, 0);
+                        SetAsDoor(endSquare, 1);
+                        doorMap[beginSquare.row, beginSquare.col] = info;
+                        doorMap2[endSquare.row, endSquare.col] = info;
                     }
                 }
             }
@@ -1241,9 +1239,9 @@ namespace FruitGarden
                 isLose = true;
             }
 
-            List<Item> virusItemList = GetAllItemByID(17);
-            for (int i = 0; i < virusItemList.Count; i++) {
-                RemainItem remainItem = virusItemList[i] as RemainItem;
+            List<Item> remainItemList = GetAllItemByID(17);
+            for (int i = 0; i < remainItemList.Count; i++) {
+                RemainItem remainItem = remainItemList[i] as RemainItem;
                 if (remainItem != null && remainItem.remainData.remain <= 0 && !remainItem.destroying) {
                     isLose = true;
                     break;
@@ -1650,14 +1648,13 @@ namespace FruitGarden
             List<Square> temp = null;
             List<Square> allSquares = GetAllSquares();
 
-            List<List<Square>> result_3 = new List<List<Square>>();
-            result_3 = GetMatch(FindSeparating.NONE);
+            List<List<Square>> matches = GetMatch(FindSeparating.NONE);
 
             List<GenInfo> infoList = new List<GenInfo>();
             List<List<Square>> result_vertical = GetMatch(FindSeparating.HORIZONTAL);
             foreach (List<Square> itemSquares in result_vertical) {
                 if (itemSquares.Count >= 5) {
-                    BaseItemData dataTemp = new BaseItemData(8, 0);
+                    BaseItemData dataTemp = new BaseItemData((int)ItemType.DAZZLE, 0);
                     infoList.Add(new GenInfo(itemSquares[0], dataTemp));
                 }
                 else {
@@ -1667,13 +1664,13 @@ namespace FruitGarden
                         if (result_vertical_single.Count > 2 && result_vertical_single.Count < 5) {
                             isCrossh = true;
                             // 特效
-                            BaseItemData dataTemp = new BaseItemData(7, square.MiddleItem.color);
+                            BaseItemData dataTemp = new BaseItemData((int)ItemType.BOMB, square.MiddleItem.color);
                             infoList.Add(new GenInfo(square, dataTemp));
                             break;
                         }
                         else if (result_vertical_single.Count >= 5) {
                             isCrossh = true;
-                            BaseItemData dataTemp = new BaseItemData(8, square.MiddleItem.color);
+                            BaseItemData dataTemp = new BaseItemData((int)ItemType.DAZZLE, square.MiddleItem.color);
                             infoList.Add(new GenInfo(square, dataTemp));
                             break;
                         }
@@ -1682,7 +1679,7 @@ namespace FruitGarden
                     if (!isCrossh) {
                         if (itemSquares != null) {
                             if (itemSquares.Count == 4) {
-                                BaseItemData dataTemp = new BaseItemData(2, itemSquares[0].MiddleItem.color);
+                                BaseItemData dataTemp = new BaseItemData((int)ItemType.STRIPE_V, itemSquares[0].MiddleItem.color);
                                 infoList.Add(new GenInfo(itemSquares[0], dataTemp));
                             }
                         }
@@ -1703,31 +1700,30 @@ namespace FruitGarden
                 }
 
                 if (!isCrossv && itemSquares.Count >= 5) {
-                    BaseItemData dataTemp = new BaseItemData(8, 0);
+                    BaseItemData dataTemp = new BaseItemData((int)ItemType.DAZZLE, 0);
                     infoList.Add(new GenInfo(itemSquares[0], dataTemp));
                 }
                 else if (itemSquares != null) {
                     if (!isCrossv && itemSquares.Count == 4) {
-                        BaseItemData dataTemp = new BaseItemData(1, itemSquares[0].MiddleItem.color);
+                        BaseItemData dataTemp = new BaseItemData((int)ItemType.STRIPE_H, itemSquares[0].MiddleItem.color);
                         infoList.Add(new GenInfo(itemSquares[0], dataTemp));
                     }
                 }
             }
 
-            for (int j = 0; j < result_3.Count; j++) {
+            for (int j = 0; j < matches.Count; j++) {
                 gameData.currentCombo++;
-                List<Square> destroylist = result_3[j];
-                DestroyByMatchItems(destroylist);
+                DestroyByMatchItems(matches[j]);
             }
 
-            foreach (GenInfo data in infoList) {
+            foreach (GenInfo info in infoList) {
 
-                Item item = ItemFactory.Instance.CreateItem(data.data);
-                data.target.AddItem(item);
+                Item item = ItemFactory.Instance.CreateItem(info.data);
+                info.target.AddItem(item);
                 item.PlayAnimation("ChangeToStripe");
             }
 
-            return (result_3.Count > 0);
+            return (matches.Count > 0);
         }
         
         public List<List<Square>> GetMatch(FindSeparating separating = FindSeparating.NONE, int matchs = 3)
@@ -1954,24 +1950,23 @@ namespace FruitGarden
 
             }
             else if (type == 2) {
-                genSpecial = 1;
+                genSpecial = (int)ItemType.STRIPE_H;
             }
             else if (type == 3) {
-                genSpecial = 2;
+                genSpecial = (int)ItemType.STRIPE_V;
             }
             else if (type == 4) {
-                genSpecial = 8;
+                genSpecial = (int)ItemType.DAZZLE;
             }
             else if (type == 5) {
-                genSpecial = 7;
+                genSpecial = (int)ItemType.BOMB;
             }
 
             if (genSpecial != -1) {
                 SoundMgr.Play("Sounds/sound_create", Vector3.zero, 1.0f);
                 int colorcache = target.MiddleItem.color;
                 DestroyByMatchItems(squarelist);
-                BaseItemData data = new BaseItemData(genSpecial, colorcache);
-                Item item = ItemFactory.Instance.CreateItem(data);
+                Item item = ItemFactory.Instance.CreateItem(new BaseItemData(genSpecial, colorcache));
                 target.AddItem(item);
                 item.PlayAnimation("ChangeToStripe");
             }
@@ -2019,17 +2014,17 @@ namespace FruitGarden
             }
 
             for (int i = 0; i < destroyList.Count; i++) {
-                Square destorySquare = destroyList[i];
-                MatchItem temp = destorySquare.MiddleItem as MatchItem;
+                Square destroySquare = destroyList[i];
+                MatchItem temp = destroySquare.MiddleItem as MatchItem;
                 if (temp != null) {
-                    List<Square> neighbors = GetNeighbors(destorySquare);
+                    List<Square> neighbors = GetNeighbors(destroySquare);
                     for (int j = 0; j < neighbors.Count; j++) {
                         Square neighbor = neighbors[j];
                         if (!destroyList.Contains(neighbor)) {
                             neighbor.OnExternalCrash(CrashType.MATCH);
                         }
                     }
-                    destorySquare.OnInternalCrash(CrashType.MATCH, null);
+                    destroySquare.OnInternalCrash(CrashType.MATCH, null);
                 }
             }
 
@@ -2393,13 +2388,13 @@ namespace FruitGarden
         // 计算全部物品下落动画
         public void CalculateItemFall()
         {
-            bool finish = true;
+            bool changed = true;
             int step = 0;
 
             newGenItem.Clear();
 
-            while (finish) {
-                finish = false;
+            while (changed) {
+                changed = false;
 
                 // 调整物品下落标志位
                 List<MiddleItem> itemlist = GetAllMiddleItems();
@@ -2441,37 +2436,36 @@ namespace FruitGarden
 
                             if (next != null && next.CanBeFalled()
                                && target.CanBeCross(Direction.DOWN)) {
-                                finish = target.FallTo(next, new FallInfo(step, next, throughDoor));
+                                changed = target.FallTo(next, new FallInfo(step, next, throughDoor));
                             }
                             else {
                                 // left down
-                                Square nextleft = null;
+                                Square sideSquare = null;
                                 throughDoor = false;
 
                                 RelationData doorData = doorMap[row, col];
                                 if (doorData != null) {
                                     throughDoor = true;
-                                    RelationData doorData2 = doorMap[row, col];
-                                    next = GetSquare(doorData2.endRow, doorData2.endCol);
+                                    next = GetSquare(doorData.endRow, doorData.endCol);
                                     if (next != null) {
                                         next = GetRightNeighbor(next);
                                         if (next != null) {
-                                            nextleft = GetUpNeighbor(next);
+                                            sideSquare = GetUpNeighbor(next);
                                         }
                                     }
                                 }
                                 else {
                                     next = GetRBNeighbor(target);
-                                    nextleft = GetRightNeighbor(target);
+                                    sideSquare = GetRightNeighbor(target);
                                 }
 
                                 if (next != null && next.CanBeFalled() && !CheckVerticalAccess(next)
                                     && target.CanBeCross(Direction.RIGHT_DOWN)
                                     && next.CanBeCross(Direction.LEFT_UP)) {
 
-                                    finish = target.FallTo(next, new FallInfo(step, next, throughDoor));
+                                    changed = target.FallTo(next, new FallInfo(step, next, throughDoor));
 
-                                    if (finish) {
+                                    if (changed) {
                                         row = data.maxRows - 1;
                                         col = data.maxCols - 1;
                                     }
@@ -2483,27 +2477,26 @@ namespace FruitGarden
                                     doorData = doorMap[row, col];
                                     if (doorData != null) {
                                         throughDoor = true;
-                                        RelationData doorData2 = doorMap[row, col];
-                                        next = GetSquare(doorData2.endRow, doorData2.endCol);
+                                        next = GetSquare(doorData.endRow, doorData.endCol);
                                         if (next != null) {
                                             next = GetLeftNeighbor(next);
                                             if (next != null) {
-                                                nextleft = GetUpNeighbor(next);
+                                                sideSquare = GetUpNeighbor(next);
                                             }
                                         }
                                     }
                                     else {
                                         next = GetLBNeighbor(target);
-                                        nextleft = GetLeftNeighbor(target);
+                                        sideSquare = GetLeftNeighbor(target);
                                     }
 
                                     if (next != null && next.CanBeFalled() && !CheckVerticalAccess(next)
                                         && target.CanBeCross(Direction.LEFT_DOWN)
                                         && next.CanBeCross(Direction.RIGHT_UP)) {
 
-                                        finish = target.FallTo(next, new FallInfo(step, next, throughDoor));
+                                        changed = target.FallTo(next, new FallInfo(step, next, throughDoor));
 
-                                        if (finish) {
+                                        if (changed) {
                                             row = data.maxRows - 1;
                                             col = data.maxCols - 1;
                                         }
@@ -2518,11 +2511,11 @@ namespace FruitGarden
                 NeedGenExitItem2 = CheckNeedGenExitItem(13);
 
                 if (NeedGenExitItem1) {
-                    finish = GenExitItemAtRandomGenSquare(11, step);
+                    changed = GenExitItemAtRandomGenSquare(11, step);
                 }
 
                 if (NeedGenExitItem2) {
-                    finish = GenExitItemAtRandomGenSquare(13, step);
+                    changed = GenExitItemAtRandomGenSquare(13, step);
                 }
 
                 // 从生长格补充新方块下落
@@ -2543,12 +2536,12 @@ namespace FruitGarden
                         item.square = square;
                         square.MiddleItem = item;
                         Vector3 localPos = square.transform.localPosition;
-                        localPos.y += 0.512f;
+                        localPos.y += Square.SIZE;
                         item.transform.localPosition = localPos;
                         item.transform.position = square.GetUpPos();
                         item.newGen = true;
                         item.AddPath(square, step);
-                        finish = true;
+                        changed = true;
                     }
                 }
 
@@ -2591,30 +2584,30 @@ namespace FruitGarden
                 }
             }
 
-            Square square2 = null;
+            Square genSquare = null;
             if (all.Count == 1) {
-                square2 = all[0];
+                genSquare = all[0];
             }
             else {
-                square2 = all[UnityEngine.Random.Range(0, all.Count)];
+                genSquare = all[UnityEngine.Random.Range(0, all.Count)];
             }
 
-            while (!square2.CanBeFalled() && all.Count > 0) {
-                all.Remove(square2);
+            while (!genSquare.CanBeFalled() && all.Count > 0) {
+                all.Remove(genSquare);
                 if (all.Count > 0) {
-                    square2 = all[UnityEngine.Random.Range(0, all.Count)];
+                    genSquare = all[UnityEngine.Random.Range(0, all.Count)];
                 }
             }
 
-            if (square2.CanBeFalled()) {
+            if (genSquare.CanBeFalled()) {
                 MiddleItem item = ItemFactory.Instance.CreateItem(new BaseItemData(id, 0)) as MiddleItem;
-                item.square = square2;
-                square2.MiddleItem = item;
-                Vector3 localPos = square2.transform.localPosition;
-                localPos.y += 0.512f;
+                item.square = genSquare;
+                genSquare.MiddleItem = item;
+                Vector3 localPos = genSquare.transform.localPosition;
+                localPos.y += Square.SIZE;
                 item.transform.localPosition = localPos;
                 item.newGen = true;
-                item.AddPath(square2, step);
+                item.AddPath(genSquare, step);
                 return true;
             }
             return false;
@@ -2690,17 +2683,17 @@ namespace FruitGarden
             return false;
         }
 
-        public int CheckTarget(BaseItemData data)
+        public int CheckTarget(BaseItemData itemData)
         {
             for (int i = 0; i < this.data.targetList.Count; i++) {
-                BaseItemData data1 = this.data.targetList[i].itemData;
-                if (data1.id == data.id && data1.color == data.color) {
+                BaseItemData targetData = this.data.targetList[i].itemData;
+                if (targetData.id == itemData.id && targetData.color == itemData.color) {
                     return i;
                 }
-                else if (data1.id == 0) {
-                    if (data.id == 0 || data.id == 15 ||
-                        data.id == 16 || data.id == 17) {
-                        if (data.color == data1.color) {
+                else if (targetData.id == 0) {
+                    if (itemData.id == 0 || itemData.id == 15 ||
+                        itemData.id == 16 || itemData.id == 17) {
+                        if (itemData.color == targetData.color) {
                             return i;
                         }
                     }
@@ -2735,9 +2728,9 @@ namespace FruitGarden
         private bool IsAllItemsFallFinish()
         {
             lock (this) {
-                List<MiddleItem> itemlistFalling = GetAllMiddleItems();
-                for (int i = 0; i < itemlistFalling.Count; i++) {
-                    if (itemlistFalling[i].isFalling) {
+                List<MiddleItem> middleItems = GetAllMiddleItems();
+                for (int i = 0; i < middleItems.Count; i++) {
+                    if (middleItems[i].isFalling) {
                         return false;
                     }
                 }
@@ -2940,7 +2933,7 @@ namespace FruitGarden
                             else if (PropManager.Instance.Type == PropType.COLORFUL) {
                                 if (target.MiddleItem != null && target.MiddleItem.IsSpecial() && PropManager.Instance.SpendProp(PropManager.Instance.Type)) {
                                     SoundMgr.Play("Sounds/sound_tool_same",Vector3.zero,1.0f);
-                                    EffectManager.Instance.PlayParticle(new BaseItemData(8, -1), target.transform.position);
+                                    EffectManager.Instance.PlayParticle(new BaseItemData((int)ItemType.DAZZLE, -1), target.transform.position);
                                     SpecialEliminate(target, EliminateType.SAME_COLOR, target);
                                     PropManager.Instance.SetUsingProp(PropType.NONE);
                                 }
@@ -2984,40 +2977,40 @@ namespace FruitGarden
                             GameState = GameState.NONE;
 
                             List<Item> remainItemList = new List<Item>();
-                            remainItemList.AddRange(GetAllItemByID(8));
-                            List<Item> destoryList = new List<Item>();
-                            destoryList.AddRange(GetAllItemByID(1));
-                            destoryList.AddRange(GetAllItemByID(2));
-                            destoryList.AddRange(GetAllItemByID(7));
+                            remainItemList.AddRange(GetAllItemByID((int)ItemType.DAZZLE));
+                            List<Item> destroyItems = new List<Item>();
+                            destroyItems.AddRange(GetAllItemByID((int)ItemType.STRIPE_H));
+                            destroyItems.AddRange(GetAllItemByID((int)ItemType.STRIPE_V));
+                            destroyItems.AddRange(GetAllItemByID((int)ItemType.BOMB));
 
-                            List<Square> destorySquare = new List<Square>();
+                            List<Square> destroySquares = new List<Square>();
 
-                            for (int i = 0; i < destoryList.Count; i++) {
-                                if (destoryList[i] != null &&
-                                    destoryList[i].square != null &&
-                                    destoryList[i].square.CoverItem == null) {
-                                    destorySquare.Add(destoryList[i].square);
+                            for (int i = 0; i < destroyItems.Count; i++) {
+                                if (destroyItems[i] != null &&
+                                    destroyItems[i].square != null &&
+                                    destroyItems[i].square.CoverItem == null) {
+                                    destroySquares.Add(destroyItems[i].square);
                                 }
                             }
 
                             for (int i = 0; i < remainItemList.Count; i++) {
                                 Item remainItem = remainItemList[i];
                                 if (remainItem != null && !remainItem.destroying && remainItem.square != null && remainItem.square.CoverItem == null) {
-                                    destorySquare.Insert(0, remainItem.square);
+                                    destroySquares.Insert(0, remainItem.square);
                                 }
                             }
 
-                            if (destorySquare.Count > 0) {
-                                for (int i = 0; i < destorySquare.Count; i++) {
-                                    Square destory = destorySquare[i];
-                                    if (destory != null && destory.MiddleItem != null && !destory.MiddleItem.destroying) {
-                                        if (destory.MiddleItem.baseData.id == 8) {
+                            if (destroySquares.Count > 0) {
+                                for (int i = 0; i < destroySquares.Count; i++) {
+                                    Square destroySquare = destroySquares[i];
+                                    if (destroySquare != null && destroySquare.MiddleItem != null && !destroySquare.MiddleItem.destroying) {
+                                        if (destroySquare.MiddleItem.baseData.id == (int)ItemType.DAZZLE) {
                                             List<Item> items = GetAllMatchItem();
                                             int random = UnityEngine.Random.Range(0, items.Count);
-                                            destory.OnInternalCrash(CrashType.NONE, items.Count > 0 ? items[random] : null);
+                                            destroySquare.OnInternalCrash(CrashType.NONE, items.Count > 0 ? items[random] : null);
                                         }
                                         else {
-                                            destory.OnInternalCrash(CrashType.NONE, null);
+                                            destroySquare.OnInternalCrash(CrashType.NONE, null);
                                         }
                                         break;
                                     }
@@ -3061,11 +3054,11 @@ namespace FruitGarden
 
         private Square GetRaycastSquare(Vector2 position)
         {
-            Collider2D col = Physics2D.OverlapPoint(Camera.main.ScreenToWorldPoint(position));
-            if (col == null) {
+            Collider2D hit = Physics2D.OverlapPoint(Camera.main.ScreenToWorldPoint(position));
+            if (hit == null) {
                 return null;
             }
-            return col.gameObject.GetComponent<Square>();
+            return hit.gameObject.GetComponent<Square>();
         }
 
         public bool OnSquareSelect(Square target) {
