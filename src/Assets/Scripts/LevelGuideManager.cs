@@ -33,11 +33,11 @@ public class LevelGuideManager : MonoBehaviour {
         guideMask.SetActive(false);
     }
 
-    public void Init(List<LevelGuideData> guiDataList)
+    public void Init(List<LevelGuideData> guideDataList)
     {
         this.current = 0;
         this.guideing = false;
-        this.guideDataList = guiDataList;
+        this.guideDataList = guideDataList;
     }
 
     /// <summary>

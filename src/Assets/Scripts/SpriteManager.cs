@@ -64,7 +64,7 @@ namespace FruitGarden
             StartCoroutine(StartLoadSprite());
 
 
-            GameObject[] gameObjecst = Resources.LoadAll<GameObject>("Sprite");
+            GameObject[] gameObjects = Resources.LoadAll<GameObject>("Sprite");
 
         }
 

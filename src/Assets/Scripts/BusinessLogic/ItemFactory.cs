@@ -75,15 +75,15 @@ namespace FruitGarden
                     {
                         if (_instance == null)
                         {
-                            GameObject fatory = GameObject.Find("Level");
-                            if(fatory == null) {
-                                var item = Resources.Load<GameObject>("Prefabs/Level");
-                                fatory = Instantiate(item);
+                            GameObject factory = GameObject.Find("Level");
+                            if(factory == null) {
+                                var prefab = Resources.Load<GameObject>("Prefabs/Level");
+                                factory = Instantiate(prefab);
                             }
-                            _instance = fatory.GetComponent<ItemFactory>();
+                            _instance = factory.GetComponent<ItemFactory>();
                             if (_instance == null)
                             {
-                                _instance = fatory.AddComponent<ItemFactory>();
+                                _instance = factory.AddComponent<ItemFactory>();
                             }
                             return _instance;
                         }
@@ -243,25 +243,25 @@ namespace FruitGarden
             int rnd = Random.Range(0, 100);
             if (rnd < 25)
             {
-                id = 1;
+                id = (int)ItemType.STRIPE_H;
             }
             else if (rnd < 50)
             {
-                id = 2;
+                id = (int)ItemType.STRIPE_V;
             }
             else if (rnd < 80)
             {
-                id = 7;
+                id = (int)ItemType.BOMB;
             }
             else
             {
-                id = 8;
+                id = (int)ItemType.DAZZLE;
             }
              
-            if (id != 8) {
+            if (id != (int)ItemType.DAZZLE) {
                 color = Random.Range(0, 3);
             }
-            return CreateItem(new BaseItemData((int)id, color, 1));
+            return CreateItem(new BaseItemData(id, color, 1));
         }
 
 
@@ -314,7 +314,7 @@ namespace FruitGarden
             switch (kind)
             {
                 case 1:
-                    GameObject obj = (GameObject)Instantiate(obstaclePrefab1);
+                    GameObject obj = Instantiate(obstaclePrefab1);
                     item = obj.GetComponent<Obstacle>();
                     break;
             }
@@ -332,11 +332,11 @@ namespace FruitGarden
             switch (kind)
             {
                 case (int)OverlayType.OIL:
-                    obj = (GameObject)Instantiate(oilPrefab);
+                    obj = Instantiate(oilPrefab);
                     item = obj.GetComponent<Overlay>();
                     break;
                 case (int)OverlayType.Lock:
-                    obj = (GameObject)Instantiate(lockPrefab);
+                    obj = Instantiate(lockPrefab);
                     item = obj.GetComponent<Overlay>();
                     break;
             }
@@ -374,10 +374,10 @@ namespace FruitGarden
             return CreateItem(bd);
         }
 
-        public Sprite GetItemSprite(int id, int cnt)
+        public Sprite GetItemSprite(int id, int index)
         {
             Sprite[] sprite = GetItemSprites(id);
-            return sprite[cnt];
+            return sprite[index];
         }
 
         public Sprite[] GetItemSprites(int id)

@@ -92,15 +92,15 @@ namespace FruitGarden
             {
                 genList = new List<GenData>();
             }
-            int num = 0;
+            int countPerColor = 0;
             int amount = colorLimit - colorFlag.Count;
             if (amount > 0)
             {
-                num = Mathf.FloorToInt(remain / (float)amount);
+                countPerColor = Mathf.FloorToInt(remain / (float)amount);
             }
             else
             {
-                num = Mathf.FloorToInt(remain / (float)colorLimit);
+                countPerColor = Mathf.FloorToInt(remain / (float)colorLimit);
             }
             int remainNum = remain % (amount > 0 ? amount : colorLimit);
             //色块随机
@@ -110,7 +110,7 @@ namespace FruitGarden
                 {
                     continue;
                 }
-                for (int k = 0; k < num; k++)
+                for (int k = 0; k < countPerColor; k++)
                 {
                     probabilityMap.Add(itemDatas[i]);
                 }

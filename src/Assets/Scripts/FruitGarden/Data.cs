@@ -43,9 +43,9 @@ namespace FruitGarden
             get { return m_ItemInfos ?? (m_ItemInfos = Load<ItemInfo>(item => item.id)); }
         }
 
-        private static Dictionary<int, T> Load<T>(System.Func<T, int> id)
+        private static Dictionary<int, T> Load<T>(System.Func<T, int> keyOf)
         {
-            return JsonConvert.DeserializeObject<List<T>>(Resources.Load<TextAsset>("Data/items").text).ToDictionary(id);
+            return JsonConvert.DeserializeObject<List<T>>(Resources.Load<TextAsset>("Data/items").text).ToDictionary(keyOf);
         }
     }
 }

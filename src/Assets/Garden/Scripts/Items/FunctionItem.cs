@@ -26,7 +26,7 @@ namespace FruitGarden
                 //种子大王功能
                 if (id == 19)
                 {
-                    List<Item> spwanItems = new List<Item>();
+                    List<Item> spawnItems = new List<Item>();
                     List<Item> allBasicItems = LevelManager.Instance.GetAllItemByID(0);
                     for (int i = genCnt; i > 0 && allBasicItems.Count > 0; --i)
                     {

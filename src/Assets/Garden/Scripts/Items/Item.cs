@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using TheGame;
 using DG.Tweening;
 using UnityEngine.Events;
 

@@ -314,7 +314,7 @@ namespace FruitGarden
                 {
                     Item temp = ItemFactory.Instance.CreateItem(baseData);
                     temp.transform.position = transform.position;
-                    Tweener t = temp.transform.DOMove(temp.transform.position + Vector3.down * 0.512f, speed).SetEase(Ease.Linear).OnComplete(() =>
+                    Tweener t = temp.transform.DOMove(temp.transform.position + Vector3.down * Square.SIZE, speed).SetEase(Ease.Linear).OnComplete(() =>
                     {
                         Destroy(temp.gameObject);
                     });
@@ -332,7 +332,7 @@ namespace FruitGarden
                         {
                             Item temp = ItemFactory.Instance.CreateItem(baseData);
                             temp.transform.position = transform.position;
-                            Tweener t = temp.transform.DOMove(temp.transform.position + Vector3.down * 0.512f, speed).SetEase(Ease.Linear).OnComplete(() =>
+                            Tweener t = temp.transform.DOMove(temp.transform.position + Vector3.down * Square.SIZE, speed).SetEase(Ease.Linear).OnComplete(() =>
                             {
                                 Destroy(temp.gameObject);
                             });

@@ -51,11 +51,11 @@ namespace FruitGarden
                                     Item newItem = null;
                                     if (idDir == 0)
                                     {
-                                        newItem = ItemFactory.Instance.CreateItem(new BaseItemData(1, matchItem.color, 1));
+                                        newItem = ItemFactory.Instance.CreateItem(new BaseItemData((int)ItemType.STRIPE_H, matchItem.color, 1));
                                     }
                                     else
                                     {
-                                        newItem = ItemFactory.Instance.CreateItem(new BaseItemData(2, matchItem.color, 1));
+                                        newItem = ItemFactory.Instance.CreateItem(new BaseItemData((int)ItemType.STRIPE_V, matchItem.color, 1));
                                     }
                                     square.AddItem(newItem);
                                     newItem.PlayAnimation("ChangeToStripe", null, null);
@@ -74,7 +74,7 @@ namespace FruitGarden
                             {
                                 if (square != null && square.MiddleItem != null && !square.MiddleItem.destroying && (square.MiddleItem.baseData.id == 0 || square.MiddleItem.baseData.id == 15))
                                 {
-                                    Item newItem = ItemFactory.Instance.CreateItem(new BaseItemData(7, matchItem.color, 1));
+                                    Item newItem = ItemFactory.Instance.CreateItem(new BaseItemData((int)ItemType.BOMB, matchItem.color, 1));
                                     square.AddItem(newItem);
                                     newItem.PlayAnimation("ChangeToSudoku", null, null);
                                 }

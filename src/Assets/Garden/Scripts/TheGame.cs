@@ -1,4 +1,0 @@
-// Item.cs 引用的命名空间
-namespace TheGame
-{
-}
