@@ -57,8 +57,7 @@ public class BuyPropsPage : TTUIPage
 
     public override void OnMessage(IMessage message)
     {
-        string name = message.Name;
-        switch (name)
+        switch (message.Name)
         {
             case "PropButtonClick":
                 type = (PropType)message.Body;

@@ -55,8 +55,7 @@ public class GameFailedPage : TTUIPage
 
     public override void OnMessage(IMessage message)
     {
-        string name = message.Name;
-        switch (name)
+        switch (message.Name)
         {
             case "COINS_CHANGE":
                 break;
@@ -94,7 +93,7 @@ public class GameFailedPage : TTUIPage
         soundMgr.PlayBacksound("Sounds/music_fail", true, false);
 
         SDKManager SDKMgr = AppFacade.Instance.GetManager<SDKManager>("SDKManager");
-        SDKMgr.CallAndroid(new MsgInfo(17, null));
+        SDKMgr.CallAndroid(new MsgInfo(MsgInfo.Command.SHOW_AD, null));
 
         GlobalDelegate.OnPageShow(this);
 
@@ -137,7 +136,7 @@ public class GameFailedPage : TTUIPage
     public override void Hide()
     {
         SDKManager sdk = AppFacade.Instance.GetManager<SDKManager>("SDKManager");
-        sdk.CallAndroid(new MsgInfo(5, null));
+        sdk.CallAndroid(new MsgInfo(MsgInfo.Command.HIDE_AD, null));
 
         base.Hide();
     }

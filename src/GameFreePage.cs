@@ -53,8 +53,7 @@ public class GameFreePage : TTUIPage
 
     public override void OnMessage(IMessage message)
     {
-        string name = message.Name;
-        switch(name)
+        switch(message.Name)
         {
             case "VIDEO_RESP":
                 break;

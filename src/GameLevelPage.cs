@@ -33,7 +33,7 @@ public class GameLevelPage : TTUIPage {
     {
         Controller.Instance.RegisterViewCommand(this, m_MessageList);
 
-        levellist = new Level[3, 16];
+        levellist = new Level[3, Level.LEVEL_NUM];
 
         sliderCtrl = transform.Find("LevelRoot/Scroll View").GetComponent<SliderControl>();
         Transform level_root = transform.Find("LevelRoot/Scroll View/Viewport/Content");
@@ -45,10 +45,10 @@ public class GameLevelPage : TTUIPage {
 
 		for(int i=0; i<level_root.childCount; i++)
         {
-			Transform o = level_root.Find("LevelPage" + (i + 1));
-			for(int j = 0; j < o.childCount; j++)
+			Transform pageRoot = level_root.Find("LevelPage" + (i + 1));
+			for(int j = 0; j < pageRoot.childCount; j++)
             {
-				Level levelCtrl = o.Find ("level_"+ (j+1)).GetComponent<Level> ();
+				Level levelCtrl = pageRoot.Find ("level_"+ (j+1)).GetComponent<Level> ();
 				levelCtrl.pageNum = i;
 				levelCtrl.level = j + 1;
 				levelCtrl.bigLevel = big_level;
@@ -147,11 +147,11 @@ public class GameLevelPage : TTUIPage {
 		if (levellist == null) {
 			yield return null;
 		}
-		for (int j = 0; j < 16; j++)
+		for (int j = 0; j < Level.LEVEL_NUM; j++)
         {
 			levellist [index, j].gameObject.SetActive (false);
 		}
-		for (int i = 0; i < 16; i++)
+		for (int i = 0; i < Level.LEVEL_NUM; i++)
         {
 			levellist [index, i].gameObject.SetActive (true);
 			yield return new WaitForSeconds(0.1f);

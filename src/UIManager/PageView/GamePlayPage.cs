@@ -204,7 +204,7 @@ namespace PribeZa.UI
                         Vector2 anchor = Vector3.zero;
                         RectTransformUtility.ScreenPointToLocalPointInRectangle(m_TargetTrans[indexCollect], screenPoint, TTUIRoot.Instance.uiCamera, out anchor);
 
-                        GameObject tar = GameObject.Instantiate(collectTarget,m_TargetTrans[indexCollect]) as GameObject;
+                        GameObject tar = GameObject.Instantiate(collectTarget,m_TargetTrans[indexCollect]);
                         RectTransform tarTrans = tar.transform as RectTransform;
                             
                         tar.GetComponent<Image>().sprite = item.GetCurrentSprite();

@@ -136,7 +136,7 @@ namespace PribeZa.UI
 
 			if (ADState.hasNative && showRateLevels.Contains(level) == false)
 			{
-				AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallAndroid(new MsgInfo(17, null));
+				AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallAndroid(new MsgInfo(MsgInfo.Command.SHOW_AD, null));
 
 				frame.gameObject.SetActive(false);
 				frame_adv.gameObject.SetActive(true);
@@ -350,7 +350,7 @@ namespace PribeZa.UI
 
 		public override void Hide()
 		{
-			AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallAndroid(new MsgInfo(5, null));
+			AppFacade.Instance.GetManager<SDKManager>("SDKManager").CallAndroid(new MsgInfo(MsgInfo.Command.HIDE_AD, null));
 
 			base.Hide();
 		}

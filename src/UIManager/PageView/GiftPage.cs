@@ -144,7 +144,7 @@ namespace PribeZa.UI
 
 			int giftType = 0;
 
-			int giftCount = 0;
+			int giftColor = 0;
 
 			int random = UnityEngine.Random.Range(0, 100);
 
@@ -190,7 +190,7 @@ namespace PribeZa.UI
                 prop.Find("colorful").gameObject.SetActive(true);
 			}
 
-			LevelManager.Instance.GiftData = new BaseItemData(giftType,giftCount,1);
+			LevelManager.Instance.GiftData = new BaseItemData(giftType,giftColor,1);
 		}
 
 		void OnPlayClick()
