@@ -1149,7 +1149,7 @@ namespace FruitGarden
 
         private bool m_IsUpdate = false;
 
-        public void ShundXuInternalCrashItem(List<Square> squarelist, float time = 0.25f)
+        public void ShunXuInternalCrashItem(List<Square> squarelist, float time = 0.25f)
         {
             StartCoroutine(OnShunXuInternalCrashItem(squarelist, time));
         }

@@ -61,7 +61,7 @@ namespace FruitGarden
                                     newItem.PlayAnimation("ChangeToStripe", null, null);
                                 }
                             }
-                            LevelManager.Instance.ShundXuInternalCrashItem(squarelist, 0.25f);
+                            LevelManager.Instance.ShunXuInternalCrashItem(squarelist, 0.25f);
                         });
                     }
                     else if (matchItem.kinds == 3)
@@ -79,7 +79,7 @@ namespace FruitGarden
                                     newItem.PlayAnimation("ChangeToSudoku", null, null);
                                 }
                             }
-                            LevelManager.Instance.ShundXuInternalCrashItem(squarelist, 0.25f);
+                            LevelManager.Instance.ShunXuInternalCrashItem(squarelist, 0.25f);
                         });
                     }
                     else if (matchItem.kinds == 0 || matchItem.baseData.id == 16 || matchItem.baseData.id == 15 || matchItem.baseData.id == 17)
